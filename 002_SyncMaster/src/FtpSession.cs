@@ -104,7 +104,7 @@ namespace SyncMaster
             }
             if (curftp.ftpevent == null)
                 curftp.ftpevent += new ftpeventtype(ValidateSession);
-            BestFtp.log.logi((int)SessionId, " status:    Connection to " + ftpaddr + " is established!");
+            BestFtp.log.LogInfo((int)SessionId, " status:    Connection to " + ftpaddr + " is established!");
             if (getresponse(curftp.cmdsocket) != 220)
             {
                 sendquit(curftp);
@@ -128,7 +128,7 @@ namespace SyncMaster
             }
             logined = true;
 
-            BestFtp.log.logi((int)SessionId, " status:    Login Successful!");
+            BestFtp.log.LogInfo((int)SessionId, " status:    Login Successful!");
             if (xform != null && !xform.InvokeRequired)
                 xform.lblstatus.Text = ftpaddr + " connected !";
 
@@ -147,7 +147,7 @@ namespace SyncMaster
 
         private void disable(FtpSession curftp)
         {
-            BestFtp.log.loge(2, "Possible pirate version! Product disabled!");
+            BestFtp.log.LogError(2, "Possible pirate version! Product disabled!");
             MessageBox.Show("Possibale pirate version detected!\r\nIf you have purchased this product, Contact us!");
             dbleevent += new dbleeventtype(dble);
             BestFtp.bform.Invoke(dbleevent);
@@ -187,7 +187,7 @@ namespace SyncMaster
                 }
                 catch
                 {
-                    BestFtp.log.loge((int)SessionId, "Invalid host address " + ftpaddr + "!");
+                    BestFtp.log.LogError((int)SessionId, "Invalid host address " + ftpaddr + "!");
                     return (null);
                 }
             }
@@ -199,7 +199,7 @@ namespace SyncMaster
                 }
                 catch
                 {
-                    BestFtp.log.loge((int)SessionId, "Invalid host address " + ftpaddr + "!");
+                    BestFtp.log.LogError((int)SessionId, "Invalid host address " + ftpaddr + "!");
                     return (null);
                 }
             }
@@ -215,7 +215,7 @@ namespace SyncMaster
             }
             catch (Exception x)
             {
-                BestFtp.log.loge(2, x.Message);
+                BestFtp.log.LogError(2, x.Message);
                 if (curftp.SessionId != 5)
                     MessageBox.Show(x.Message, "Exception", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return (null);
@@ -250,7 +250,7 @@ namespace SyncMaster
                     }
 
                     if (prbval > 0)
-                        BestFtp.gform.prbgform.Value = prbval;
+                        BestFtp.gform.TransferProgress.Value = prbval;
                 }
                 else if (idx == -3)
                 {
@@ -261,14 +261,14 @@ namespace SyncMaster
                 {
                     if (xform != null)
                     {
-                        xform.upview.Items[idx].SubItems[3].Text = val;
+                        xform.UploadView.Items[idx].SubItems[3].Text = val;
                         if (idx > 6)
-                            xform.upview.EnsureVisible(idx - 1);
-                        if (prbval > 0) xform.prbfgform.Value = prbval;
+                            xform.UploadView.EnsureVisible(idx - 1);
+                        if (prbval > 0) xform.ProgressBar.Value = prbval;
                     }
                     else if (sform != null)
                     {
-                        sform.syncview.Items[idx].SubItems[3].Text = val;
+                        sform.syncview.Items[idx].SubItems[7].Text = val;
                         if (idx > 6)
                             sform.syncview.EnsureVisible(idx - 1);
                         if (prbval > 0) sform.prbsform.Value = prbval;
@@ -387,7 +387,7 @@ namespace SyncMaster
                 lcfilename = basename + '\\' + rmfilename.Replace('/', '\\');
                 if (!IsInsideFolder(basename, lcfilename))
                 {
-                    BestFtp.log.loge(SessionId, "Invalid file name " + rmfilename + "!");
+                    BestFtp.log.LogError(SessionId, "Invalid file name " + rmfilename + "!");
                     dsocket.Close();
                     return (false);
                 }
@@ -409,7 +409,7 @@ namespace SyncMaster
                             }
                             catch (Exception x)
                             {
-                                BestFtp.log.loge(2, x.Message);
+                                BestFtp.log.LogError(2, x.Message);
                                 if (SessionId != 5)
                                     MessageBox.Show(x.Message);
                                 return (false);
@@ -423,13 +423,13 @@ namespace SyncMaster
                     Fs1 = File.Create(lcfilename);
                     if (Fs1 == null)
                     {
-                        BestFtp.log.loge(SessionId, "Cannot create " + lcfilename + "!\r\nUpload failed");
+                        BestFtp.log.LogError(SessionId, "Cannot create " + lcfilename + "!\r\nUpload failed");
                         return (false);
                     }
                 }
                 catch (Exception x)
                 {
-                    BestFtp.log.loge(2, x.Message);
+                    BestFtp.log.LogError(2, x.Message);
                     if (SessionId != 5)
                         MessageBox.Show(x.Message);
                     return (false);
@@ -865,7 +865,7 @@ namespace SyncMaster
             }
             catch (Exception x)
             {
-                BestFtp.log.loge(2, x.Message);
+                BestFtp.log.LogError(2, x.Message);
                 if(curftp.SessionId != 5) MessageBox.Show(x.Message, "Exception", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return (null);
             }
@@ -878,7 +878,7 @@ namespace SyncMaster
             }
             catch (Exception x)
             {
-                BestFtp.log.loge(2, x.Message);
+                BestFtp.log.LogError(2, x.Message);
                 if (curftp.SessionId != 5) MessageBox.Show(svraddr + "[" + dsocket.Handle.ToString() + "]: " + x.Message, "Exception", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return (null);
             }
@@ -899,7 +899,7 @@ namespace SyncMaster
             }
             catch{}
             curftp.logined = false;
-            BestFtp.log.logd((int)SessionId, " command: [" + curftp.SessionId + "] QUIT");
+            BestFtp.log.LogDebug((int)SessionId, " command: [" + curftp.SessionId + "] QUIT");
         }
 
         public int sendcmd(FtpSession curftp, string command, bool protect)
@@ -931,9 +931,9 @@ namespace SyncMaster
             }
             sentMessage = cmdbytes.ToString();
             if (!protect)
-                BestFtp.log.logd((int)SessionId, " command: [" + curftp.SessionId + "] " + command);
+                BestFtp.log.LogDebug((int)SessionId, " command: [" + curftp.SessionId + "] " + command);
             else
-                BestFtp.log.logd((int)SessionId, " command: [" + curftp.SessionId + "] " + command.Substring(0, command.IndexOf(' ')) + " ****");
+                BestFtp.log.LogDebug((int)SessionId, " command: [" + curftp.SessionId + "] " + command.Substring(0, command.IndexOf(' ')) + " ****");
             int rcode = getresponse(curftp.cmdsocket);
             if (rcode == 421)  //421
             {
@@ -1012,9 +1012,9 @@ namespace SyncMaster
             for (int i = 0; i < tcnt; i++)
             {
                 if ((posn = term[i].IndexOf('(')) > 0)
-                    BestFtp.log.logd((int)SessionId, " response: " + term[i].Substring(0, posn));
+                    BestFtp.log.LogDebug((int)SessionId, " response: " + term[i].Substring(0, posn));
                 else
-                    BestFtp.log.logd((int)SessionId, " response: " + term[i]);
+                    BestFtp.log.LogDebug((int)SessionId, " response: " + term[i]);
             }
 
             if (tcnt > 0)
@@ -1022,7 +1022,7 @@ namespace SyncMaster
             else
                 ftpmsg = responseStr;
                 
-            BestFtp.log.logd((int)SessionId, " response: " + responseStr);
+            BestFtp.log.LogDebug((int)SessionId, " response: " + responseStr);
             if (responseStr.Length > 3 && !responseStr.Substring(3, 1).Equals(" "))
                 return (getrmsg(cmdsock));
             return (responseStr);            
@@ -1203,7 +1203,7 @@ namespace SyncMaster
                                         directory[0x1] = field;
                                     else if (line1 != 'i' && line1 != 'u')
                                     {
-                                        BestFtp.log.loge((int)SessionId, "Parsing EPLF failed!\r\n" + line);
+                                        BestFtp.log.LogError((int)SessionId, "Parsing EPLF failed!\r\n" + line);
                                         return (null);
                                     }
                                     break;

@@ -298,7 +298,7 @@ namespace SyncMaster
 			if (action == 'u' && BestFtp.protocol != 'L')
 			{
 				// Create the matching remote folder before its contents are uploaded.
-				BestFtp.bftp.mkrdir(BestFtp.bftp,"./"+bdir.Replace('\\','/'));
+				BestFtp.bftp.MakeRemoteDir(BestFtp.bftp,"./"+bdir.Replace('\\','/'));
 			}
 			// hm is the length of the base prefix, which is cut off to make paths relative. For
 			// example, clcdir "C:\a" and bdir "b" give fdir "C:\a\b", so hm is 6 - 1 = 5, and

@@ -63,7 +63,7 @@ namespace SyncMaster
 			}
 			catch
 			{
-				BestFtp.log.loge(2, "Invalid Current Local to Remote Time adjustment! Reset to 0!");
+				BestFtp.log.LogError(2, "Invalid Current Local to Remote Time adjustment! Reset to 0!");
 				timeadj = 0.0;
 			}
 		}

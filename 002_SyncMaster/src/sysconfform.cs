@@ -80,7 +80,7 @@ public class sysconfform : System.Windows.Forms.Form
         savelog.Checked = BestFtp.log.savelog;
         // The stored level can be 4, which is past the last of the four entries, so it is shown as
         // index 0 ("All"). For example, 2 selects "Warning".
-        clevel.SelectedIndex = (BestFtp.log.loglvl == 4) ? 0 : BestFtp.log.loglvl;
+        clevel.SelectedIndex = (BestFtp.log.LogLevel == 4) ? 0 : BestFtp.log.LogLevel;
         // vlevel is held as a digit character, so it is turned into a string before parsing. '2'
         // becomes "2" and then 2; converting the char itself would give its code, 50.
         l = Convert.ToInt16(BestFtp.log.vlevel + "");
@@ -272,7 +272,7 @@ public class sysconfform : System.Windows.Forms.Form
     {
       if (BestFtp.version != runversion.Text && runversion.Text != "")
       {
-        BestFtp.log.logi(2,"Changing running version from " + BestFtp.version + " to " + runversion.Text + " !");
+        BestFtp.log.LogInfo(2,"Changing running version from " + BestFtp.version + " to " + runversion.Text + " !");
         BestFtp.bform.setnewversion(runversion.Text);
       }
       runversion.Text = BestFtp.version;
@@ -310,7 +310,7 @@ public class sysconfform : System.Windows.Forms.Form
         BestFtp.uddays = 0; // no update
       }
       BestFtp.log.savelog = savelog.Checked;
-      BestFtp.log.loglvl = clevel.SelectedIndex;  
+      BestFtp.log.LogLevel = clevel.SelectedIndex;  
       BestFtp.log.vlevel = vlevel.SelectedIndex.ToString()[0];
       BestFtp.log.saveday = saveday.Text;
       BestFtp.log.loglpp = Convert.ToInt16(loglpp.Text);

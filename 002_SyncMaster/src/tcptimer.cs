@@ -24,7 +24,7 @@ namespace SyncMaster
 			// Zero or negative ticks fall back to 6000 ms.
 			ftptmo = (ticks <= 0) ? 6000 : ticks;
 			thistimer.Elapsed += new System.Timers.ElapsedEventHandler(this.OnTimedEvent);
-			BestFtp.log.logd(2, "timer.init: tmo=" + ftptmo + ", fid=" + curftp.SessionId);
+			BestFtp.log.LogDebug(2, "timer.init: tmo=" + ftptmo + ", fid=" + curftp.SessionId);
 		}
 
 		public void start()
@@ -53,18 +53,18 @@ namespace SyncMaster
 				if (curftp.cmdsocket.Connected)
 				{
 					curftp.sendquit(curftp);
-					BestFtp.log.loge(2 ,"timeout: send quit, fid=" + curftp.SessionId);
+					BestFtp.log.LogError(2 ,"timeout: send quit, fid=" + curftp.SessionId);
 				}
 				else
 				{
 					curftp.cmdsocket.Shutdown(SocketShutdown.Both);
 					curftp.cmdsocket.Disconnect(false);
-					BestFtp.log.loge(2 ,"timeout: disconnect cmdsocket, fid=" + curftp.SessionId);
+					BestFtp.log.LogError(2 ,"timeout: disconnect cmdsocket, fid=" + curftp.SessionId);
 				}
 			} 
 			catch 
 			{
-				BestFtp.log.loge(2 ,"timeout: exception, fid=" + curftp.SessionId);
+				BestFtp.log.LogError(2 ,"timeout: exception, fid=" + curftp.SessionId);
 			}
 
 			if (curftp.SessionId == 1)

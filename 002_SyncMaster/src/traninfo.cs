@@ -691,7 +691,7 @@ namespace SyncMaster
 			{ // this is a signal to close thread
 				try {
 					BestFtp.bform.fglblstatus.Text = tftp.serverInfo.getaddr() + " connected !";
-					BestFtp.bform.addcolors(xform.upview);
+					BestFtp.bform.addcolors(xform.UploadView);
 				} catch {
 				}
 				xform.lblsize.Text = string.Format("{0:###,###,###}", tftp.total) + " bytes";
@@ -700,12 +700,12 @@ namespace SyncMaster
 				xform.btnabort.Enabled = false;
 				xform.btnstop.Enabled = false;
 
-				BestFtp.bform.addcolors(xform.upview);
+				BestFtp.bform.addcolors(xform.UploadView);
 				xform.WindowState = FormWindowState.Normal;
 
 			} else
 			{
-				ListViewItem lvi = xform.upview.Items.Add(name);
+				ListViewItem lvi = xform.UploadView.Items.Add(name);
 				lvi.SubItems.Add(len);
 				lvi.SubItems.Add(wtime);
 				lvi.SubItems.Add("");
@@ -726,9 +726,9 @@ namespace SyncMaster
 					// name, 5 other-side length, 6 other-side time, 7 message. An empty column 2
 					// means the file exists only on the other side, and an empty column 4 means
 					// only on this side.
-					for (int x = 0; x < sform.active.Items.Count; x++)
+					for (int x = 0; x < sform.syncview.Items.Count; x++)
 					{ //connect non existent files. 
-						lvi = sform.active.Items[x];
+						lvi = sform.syncview.Items[x];
 
 						if (lvi.SubItems[2].Text == "")
 						{
@@ -893,9 +893,9 @@ namespace SyncMaster
 
 		public void addtotal(string title, long mt, long st)
 		{
-			sform.active.Sorting = SortOrder.None;
+			sform.syncview.Sorting = SortOrder.None;
 
-			ListViewItem lvi = sform.active.Items.Add(title);
+			ListViewItem lvi = sform.syncview.Items.Add(title);
 			string fsize = string.Format("{0:###,###,###}", mt);
 			if (fsize == "") 
 				lvi.SubItems.Add("0");
@@ -1609,9 +1609,9 @@ namespace SyncMaster
 				//update to delete last time transfer
 				if (status != null)
 				{ // to reset the flag
-					if (idx >= BestFtp.bgform.upview.Items.Count) //only when there are files put..
+					if (idx >= BestFtp.bgform.UploadView.Items.Count) //only when there are files put..
 						return;
-					lvi = BestFtp.bgform.upview.Items[idx];
+					lvi = BestFtp.bgform.UploadView.Items[idx];
 
 					lvi.SubItems.Add("");
 					lvi.SubItems.Add("");
@@ -1624,7 +1624,7 @@ namespace SyncMaster
 						try {
 							for (int x = 0; x < tranfiles.Count; x++)
 							{
-								lvi = BestFtp.bgform.upview.Items.Add(tranfiles[x].ToString());
+								lvi = BestFtp.bgform.UploadView.Items.Add(tranfiles[x].ToString());
 								if (x < idx)
 								{
 									lvi.SubItems.Add("");
@@ -2120,7 +2120,7 @@ namespace SyncMaster
 					else if (sform != null)
 						sform.prbsform.Value = getprbval();
 					else if (xform != null)
-						xform.prbfgform.Value = getprbval();
+						xform.ProgressBar.Value = getprbval();
 				} else
 				{
 					ret = tftp.download(tftp, cm, dt);
@@ -2569,7 +2569,7 @@ namespace SyncMaster
 		{
 			int val;
 
-			val = (int)((tftp.totalsent / tftp.total) * 300);
+			val = (int)((double)tftp.totalsent / tftp.total * 300);
 			// Never returns 0; a zero result becomes 2.
 			if (val == 0)
 				val = 2;

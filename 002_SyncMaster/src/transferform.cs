@@ -64,13 +64,13 @@ namespace SyncMaster {
 			TransferInfo.tftp.total = 0;
 			// Session 5 is logged as a switch from background to foreground.
 			if (TransferInfo.tftp.SessionId != 5) {
-				BestFtp.log.logi(2, "=============================================");
-				BestFtp.log.logi(2, "Start foreground " + TransferInfo.curpname + " profile processing!");
-				BestFtp.log.logi(2, "  UP=" + TransferInfo.Upload + ", All=" + TransferInfo.allfile + " Compress=" + TransferInfo.compress);
+				BestFtp.log.LogInfo(2, "=============================================");
+				BestFtp.log.LogInfo(2, "Start foreground " + TransferInfo.curpname + " profile processing!");
+				BestFtp.log.LogInfo(2, "  UP=" + TransferInfo.Upload + ", All=" + TransferInfo.allfile + " Compress=" + TransferInfo.compress);
 			}
 			else {
-				BestFtp.log.logi(2, "=============================================");
-				BestFtp.log.logi(2, "Bg switch to foreground " + TransferInfo.curpname + " profile processing!");
+				BestFtp.log.LogInfo(2, "=============================================");
+				BestFtp.log.LogInfo(2, "Bg switch to foreground " + TransferInfo.curpname + " profile processing!");
 			}
 			procxfer();
 		}
@@ -299,7 +299,7 @@ namespace SyncMaster {
 		}
 		else {
 			if (chkuptime.Checked) BestFtp.fgti.storets(ppath, TransferInfo.curpname);
-			BestFtp.log.logi(2, "Fg transfer completed !");
+			BestFtp.log.LogInfo(2, "Fg transfer completed !");
 		}
 		try { tform.Invoke(ab, -6, ""); }
 		catch {}
@@ -308,7 +308,7 @@ namespace SyncMaster {
 			string sret;
 			if (TransferInfo.execprog(TransferInfo.afprog) == false) sret = " Failed!";
 			else  sret = " Successful!";
-			BestFtp.log.logi(2, "Execute " + TransferInfo.afprog + sret);
+			BestFtp.log.LogInfo(2, "Execute " + TransferInfo.afprog + sret);
 		}
 		if (TransferInfo.compare) compared = true;
 		else		compared = false;
