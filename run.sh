@@ -24,7 +24,7 @@ case "${1:-test}" in
   test)
     install
     build
-    MONO_IOMAP=all xvfb-run -a mono "$NUGET/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+    MONO_IOMAP=all timeout 1800 xvfb-run -a mono "$NUGET/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
       002_SyncMaster/tests/bin/Release/net48/SyncMaster.Tests.dll -noshadow
     ;;
   start)
@@ -57,6 +57,7 @@ AuthUserFile $etc/passwd
 AuthOrder mod_auth_file.c
 RequireValidShell off
 RootLogin on
+UseFtpUsers off
 DefaultRoot ~
 UseIPv6 off
 PidFile $etc/proftpd.pid

@@ -1,0 +1,103 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SyncMaster.Tests
+{
+	// Starts the main window on a fresh data folder, and a local ProFTPD when a test needs one.
+	static class TestHelper
+	{
+		public static string NewDir(string name)
+		{
+			string d = Path.Combine(Path.GetTempPath(), "sm-" + name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+			Directory.CreateDirectory(d);
+			return d;
+		}
+
+		public static BestFtp StartMainWindow()
+		{
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", NewDir("home"));
+			return new BestFtp();
+		}
+
+		public static void WaitFor(Func<bool> cond, int seconds)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!cond() && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				Thread.Sleep(20);
+			}
+			Assert.True(cond(), "timed out");
+		}
+
+		public static void Click(object form, string handler)
+		{
+			form.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(form, new object[] { form, EventArgs.Empty });
+		}
+	}
+
+	// ProFTPD in the foreground on 127.0.0.1, serving root to user "sync", password "secret"
+	class FtpServer : IDisposable
+	{
+		public int Port;
+		Process proc;
+
+		public FtpServer(string root)
+		{
+			TcpListener l = new TcpListener(System.Net.IPAddress.Loopback, 0);
+			l.Start();
+			Port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			string etc = TestHelper.NewDir("ftpd");
+			Process pw = Process.Start(new ProcessStartInfo("ftpasswd", "--passwd --file=" + etc + "/passwd --name=sync --uid=0 --gid=0 --home=" + root + " --shell=/bin/false --stdin")
+				{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false });
+			pw.StandardInput.WriteLine("secret");
+			pw.StandardInput.Close();
+			pw.WaitForExit();
+			File.WriteAllText(etc + "/proftpd.conf", "ServerType standalone\nDefaultAddress 127.0.0.1\nPort " + Port +
+				"\nUser root\nGroup root\nAuthUserFile " + etc + "/passwd\nAuthOrder mod_auth_file.c\nRequireValidShell off\nRootLogin on\nUseFtpUsers off\n" +
+				"DefaultRoot ~\nUseIPv6 off\nPidFile " + etc + "/pid\nScoreboardFile " + etc + "/scoreboard\nDelayTable none\nWtmpLog off\n" +
+				"<Directory />\n  AllowOverwrite on\n</Directory>\n");
+			proc = Process.Start(new ProcessStartInfo("proftpd", "-n -c " + etc + "/proftpd.conf")
+				{ RedirectStandardError = true, RedirectStandardOutput = true, UseShellExecute = false });
+			for (int i = 0; i < 100; i++)
+			{
+				try
+				{
+					using (TcpClient c = new TcpClient("127.0.0.1", Port))
+						return;
+				}
+				catch
+				{
+					Thread.Sleep(100);
+				}
+			}
+			throw new Exception("proftpd did not start");
+		}
+
+		// a server config in the format svrinfo.savesvrinfo writes
+		public void WriteConfig(string file)
+		{
+			File.WriteAllText(file, string.Join("\n", new string[] { BestFtp.version, "Ftp", "127.0.0.1", "sync",
+				BestFtp.bform.encrypt("secret"),
+				Port.ToString(), "", ".", "", ".", "30", "Binary", "0", "", "0", "0" }) + "\n");
+		}
+
+		public void Dispose()
+		{
+			try
+			{
+				proc.Kill();
+			}
+			catch
+			{
+			}
+		}
+	}
+}
