@@ -65,5 +65,54 @@ namespace SyncMaster.Tests
 				Assert.Null(BestFtp.fgti.sform);
 			}
 		}
+
+		[Fact]
+		public void SyncRowsTakeTheirDirectionFromTimesAndSizes()
+		{
+			string from = TestHelper.NewDir("from"), to = TestHelper.NewDir("to");
+			DateTime t = DateTime.Now.AddHours(-2);
+			Put(from + "/same.txt", "same", t);
+			Put(to + "/same.txt", "same", t);
+			Put(from + "/size.txt", "short", t);
+			Put(to + "/size.txt", "a longer one", t.AddSeconds(20));
+			Put(from + "/first.txt", "first newer", t.AddHours(1));
+			Put(to + "/first.txt", "first", t);
+			Put(from + "/second.txt", "second", t);
+			Put(to + "/second.txt", "second newer", t.AddHours(1));
+
+			BestFtp w = TestHelper.StartMainWindow();
+			File.WriteAllText(configs.profpath + "\\ll", string.Join("\r\n", new string[] { BestFtp.version, "", to, from,
+				"L", "A", "30", "F", "False", "", "False", "False", "", "", "" }) + "\r\n");
+			TestHelper.Click(w, "profname_DropDown");
+			// the same-time-different-size row warns in a message box
+			bool warned = false;
+			Timer closer = new Timer();
+			closer.Interval = 100;
+			closer.Tick += (o, e) =>
+			{
+				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+					if (f.GetType().Name.Contains("MessageBox"))
+					{
+						warned = true;
+						f.Close();
+					}
+			};
+			closer.Start();
+			w.profname.SelectedItem = "ll";
+			syncform sf = BestFtp.fgti.sform;
+			TestHelper.WaitFor(() => sf.btnok.Enabled, 30);
+			closer.Stop();
+
+			Assert.Equal("==", Row(sf, 0, "same.txt").SubItems[3].Text);
+			Assert.Equal(3, Row(sf, 0, "same.txt").ImageIndex);
+			Assert.Equal("==", Row(sf, 0, "size.txt").SubItems[3].Text);
+			Assert.Equal(4, Row(sf, 0, "size.txt").ImageIndex);
+			Assert.True(warned);
+			using (StreamReader sr = new StreamReader(new FileStream(configs.logpath + "\\Current log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+				Assert.Contains("size.txt has same timestamp, but different size", sr.ReadToEnd());
+			Assert.Equal("=>", Row(sf, 0, "first.txt").SubItems[3].Text);
+			Assert.Equal("<=", Row(sf, 0, "second.txt").SubItems[3].Text);
+			TestHelper.Click(sf, "btnclose_Click");
+		}
 	}
 }
