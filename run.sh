@@ -24,7 +24,7 @@ case "${1:-test}" in
   test)
     install
     build
-    MONO_IOMAP=all timeout 1800 xvfb-run -a mono "$NUGET/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+    MONO_IOMAP=all timeout 900 xvfb-run -a mono "$NUGET/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
       002_SyncMaster/tests/bin/Release/net48/SyncMaster.Tests.dll -noshadow
     ;;
   start)

@@ -37,7 +37,7 @@ namespace SyncMaster
             // Only file names are listed; the directory is joined back on when a file is opened,
             // saved or deleted.
             foreach (string s in System.IO.Directory.GetFiles(configs.scpath))
-                scname.Items.Add(s.Substring(s.LastIndexOf('\\') + 1));
+                scname.Items.Add(Path.GetFileName(s));
             status.Text = "";
         }
         private IContainer components = null;
@@ -346,9 +346,9 @@ namespace SyncMaster
                         try
                         {
                             // The conversion only validates: non-numeric text or values outside
-                            // the Int16 range set the error flag, and the port is stored unchanged
+                            // the port range set the error flag, and the port is stored unchanged
                             // as text.
-                            Convert.ToInt16(arrayc[1]);
+                            Convert.ToUInt16(arrayc[1]);
                             ftpftp.serverInfo.setport(arrayc[1]);
                         }
                         catch

@@ -1196,9 +1196,9 @@ namespace SyncMaster
                                         directory[0x2] = string.Format("{0:yyyy-MM-dd HH:mm}", dt);
                                     }
                                     else if (line1 == 'r')
-                                        directory[0x3] = "DIR";
-                                    else if (line1 == '/')
                                         directory[0x3] = "FILE";
+                                    else if (line1 == '/')
+                                        directory[0x3] = "DIR";
                                     else if (line1 == 's')
                                         directory[0x1] = field;
                                     else if (line1 != 'i' && line1 != 'u')

@@ -54,7 +54,7 @@ namespace SyncMaster
 				f = s;
 				// Only the file name is listed. Sending rebuilds the full path from the matching
 				// folder.
-				fn = f.Substring(f.LastIndexOf('\\') + 1);
+				fn = Path.GetFileName(f);
 				// The "current" profile file is never offered.
 				if (fn != "current") profile.Items.Add(fn);
 			}
@@ -65,7 +65,7 @@ namespace SyncMaster
 			foreach (string s in files) 
 			{
 				f = s;
-				config.Items.Add(f.Substring(f.LastIndexOf('\\') + 1));
+				config.Items.Add(Path.GetFileName(f));
 			}
 
 			script.Items.Add("");
@@ -74,7 +74,7 @@ namespace SyncMaster
 			foreach (string s in files) 
 			{
 				f = s;
-				script.Items.Add(f.Substring(f.LastIndexOf('\\') + 1));
+				script.Items.Add(Path.GetFileName(f));
 			}
 
 
@@ -397,7 +397,7 @@ namespace SyncMaster
 					string[] files = attach.Text.Split(',');
 					for (int i = 0; i < files.Count(); i++) 
 					{
-						string fn = f + "\\" + files[i].Substring(files[i].LastIndexOf('\\')+1);
+						string fn = f + "\\" + Path.GetFileName(files[i]);
 						System.IO.File.Copy(files[i], fn);
 						msg.Attachments.Add(new Attachment(fn));
 					}

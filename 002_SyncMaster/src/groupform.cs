@@ -284,7 +284,6 @@ namespace SyncMaster
 		{
 			FileInfo fi;
 			string newd,fdir,file;
-			int hm;
 			string[] dlist,flist;			// directory list,file list
 
 			// Group Copy
@@ -300,15 +299,13 @@ namespace SyncMaster
 				// Create the matching remote folder before its contents are uploaded.
 				BestFtp.bftp.MakeRemoteDir(BestFtp.bftp,"./"+bdir.Replace('\\','/'));
 			}
-			// hm is the length of the base prefix, which is cut off to make paths relative. For
-			// example, clcdir "C:\a" and bdir "b" give fdir "C:\a\b", so hm is 6 - 1 = 5, and
-			// "C:\a\b\c".Substring(5) gives "b\c".
-			hm=fdir.Length-bdir.Length;
+			// Names are made relative to the base folder: bdir "b" and the entry "C:\a\b\c" give
+			// "b\c".
 			dlist=Directory.GetDirectories(fdir);
 			for (int i = 0; i < dlist.Length; i++)
 			{
 				newd=dlist[i];
-				file=newd.Substring(hm);
+				file=bdir+"\\"+Path.GetFileName(newd);
 
 				dirs.Add(file);	// Add to list
 				getldir(file);
@@ -329,7 +326,7 @@ namespace SyncMaster
 						newd=String.Format("{0:###,###,###}",fi.Length);
 					try
 					{
-						gform.Invoke(udviewevent,(Object)file.Substring(hm),newd,
+						gform.Invoke(udviewevent,(Object)(bdir+"\\"+Path.GetFileName(file)),newd,
 							String.Format("{0:MM-dd-yyyy HH:mm}",fi.LastWriteTime));
 					}
 					catch

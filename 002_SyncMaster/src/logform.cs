@@ -525,7 +525,7 @@ namespace SyncMaster
               fn = lists[i];
               // Only file names are listed; the full path is rebuilt from configs.logpath when
               // used.
-              logsrc.Items.Add (fn.Substring (fn.LastIndexOf ('\\') + 1));
+              logsrc.Items.Add (System.IO.Path.GetFileName (fn));
             }
             // Setting the text can raise logsrc_SelectedIndexChanged; disable_ptr is raised just
             // for this assignment.

@@ -68,12 +68,12 @@ public class sysconfform : System.Windows.Forms.Form
         allowext.Checked = BestFtp.allowext;
         string d;
         int l;
-        // Each subfolder of the program folder is offered as a runnable version, named by the part
-        // after the last backslash. For example, "...\2.0.0" becomes "2.0.0".
+        // Each subfolder of the program folder is offered as a runnable version, named by its
+        // folder name. For example, "...\2.0.0" becomes "2.0.0".
         foreach (string p in Directory.GetDirectories(BestFtp.exepath))
         {
           d = p; 
-          runversion.Items.Add(d.Substring(d.LastIndexOf('\\') + 1));
+          runversion.Items.Add(Path.GetFileName(d));
         }
         udday.Text = BestFtp.uddays.ToString();
         runversion.Text = BestFtp.version;

@@ -162,7 +162,7 @@ namespace SyncMaster
 					string extdnfile;
 
 					s = extfiles[i];
-					extpname = s.Substring(s.LastIndexOf('\\') + 1);
+					extpname = Path.GetFileName(s);
 
 					if (!File.Exists(s))
 					{

@@ -28,8 +28,7 @@ namespace SyncMaster.Tests
 			Assert.Equal("Not connected !", w.bglblstatus.Text);
 			Assert.Equal(300, w.prbmain.Maximum);
 			Assert.Equal('0', BestFtp.pdcmd);
-			using (StreamReader sr = new StreamReader(new FileStream(configs.logpath + "\\Current log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-				Assert.Contains("SyncMaster " + BestFtp.version + " started", sr.ReadToEnd());
+			Assert.Contains("SyncMaster " + BestFtp.version + " started", TestHelper.ReadLog());
 		}
 	}
 }

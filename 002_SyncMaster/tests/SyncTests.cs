@@ -70,7 +70,7 @@ namespace SyncMaster.Tests
 		public void SyncRowsTakeTheirDirectionFromTimesAndSizes()
 		{
 			string from = TestHelper.NewDir("from"), to = TestHelper.NewDir("to");
-			DateTime t = DateTime.Now.AddHours(-2);
+			DateTime t = DateTime.Today.AddHours(DateTime.Now.Hour - 2);
 			Put(from + "/same.txt", "same", t);
 			Put(to + "/same.txt", "same", t);
 			Put(from + "/size.txt", "short", t);
@@ -85,31 +85,18 @@ namespace SyncMaster.Tests
 				"L", "A", "30", "F", "False", "", "False", "False", "", "", "" }) + "\r\n");
 			TestHelper.Click(w, "profname_DropDown");
 			// the same-time-different-size row warns in a message box
-			bool warned = false;
-			Timer closer = new Timer();
-			closer.Interval = 100;
-			closer.Tick += (o, e) =>
-			{
-				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
-					if (f.GetType().Name.Contains("MessageBox"))
-					{
-						warned = true;
-						f.Close();
-					}
-			};
-			closer.Start();
+			TestHelper.BoxCloser closer = new TestHelper.BoxCloser();
 			w.profname.SelectedItem = "ll";
 			syncform sf = BestFtp.fgti.sform;
 			TestHelper.WaitFor(() => sf.btnok.Enabled, 30);
-			closer.Stop();
+			closer.Dispose();
 
 			Assert.Equal("==", Row(sf, 0, "same.txt").SubItems[3].Text);
 			Assert.Equal(3, Row(sf, 0, "same.txt").ImageIndex);
 			Assert.Equal("==", Row(sf, 0, "size.txt").SubItems[3].Text);
 			Assert.Equal(4, Row(sf, 0, "size.txt").ImageIndex);
-			Assert.True(warned);
-			using (StreamReader sr = new StreamReader(new FileStream(configs.logpath + "\\Current log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-				Assert.Contains("size.txt has same timestamp, but different size", sr.ReadToEnd());
+			Assert.Equal(1, closer.Closed);
+			Assert.Contains("size.txt has same timestamp, but different size", TestHelper.ReadLog());
 			Assert.Equal("=>", Row(sf, 0, "first.txt").SubItems[3].Text);
 			Assert.Equal("<=", Row(sf, 0, "second.txt").SubItems[3].Text);
 			TestHelper.Click(sf, "btnclose_Click");

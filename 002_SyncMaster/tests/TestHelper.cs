@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
@@ -21,7 +22,10 @@ namespace SyncMaster.Tests
 		public static BestFtp StartMainWindow()
 		{
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", NewDir("home"));
-			return new BestFtp();
+			BestFtp w = new BestFtp();
+			w.Show();
+			Application.DoEvents();
+			return w;
 		}
 
 		public static void WaitFor(Func<bool> cond, int seconds)
@@ -33,6 +37,45 @@ namespace SyncMaster.Tests
 				Thread.Sleep(20);
 			}
 			Assert.True(cond(), "timed out");
+		}
+
+		// closes every message box that opens while it runs, and counts them
+		public class BoxCloser : IDisposable
+		{
+			public int Closed;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+
+			public BoxCloser()
+			{
+				timer.Interval = 100;
+				timer.Tick += (o, e) =>
+				{
+					foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+						if (f.GetType().Name.Contains("MessageBox"))
+						{
+							Closed++;
+							f.Close();
+						}
+				};
+				timer.Start();
+			}
+
+			public void Dispose()
+			{
+				timer.Stop();
+			}
+		}
+
+		public static T Get<T>(object o, string field)
+		{
+			return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public
+				| System.Reflection.BindingFlags.Instance).GetValue(o);
+		}
+
+		public static string ReadLog()
+		{
+			using (StreamReader sr = new StreamReader(new FileStream(configs.logpath + "\\Current log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+				return sr.ReadToEnd();
 		}
 
 		public static void Click(object form, string handler)
