@@ -314,7 +314,7 @@ namespace SyncMaster
             int posn = command.IndexOf('.');
             int posn1 = posn;
             if (posn > 0 && command[posn1 - 1] == ' ' && command.Length > posn1 + 2 && command[posn1 + 1] == '/')
-                command = command.Remove(posn1, 1);
+                command = command.Remove(posn1, 2);
 
             dsocket = createdsocket(curftp);
             if (dsocket == null)

@@ -11,6 +11,7 @@ namespace SyncMaster {
 	public class transferform : Form {
 	public transferform(BestFtp pform, traninfo curti) {
 		InitializeComponent();
+		CreateHandle();		// the listing thread reports through Invoke
 		now   = DateTime.Now;
 		curti.tftp.total = curti.tftp.totalsent = 0;
 		// Without a title-bar close button, the window is closed through btnclose or by the code.
