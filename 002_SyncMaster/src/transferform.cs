@@ -118,6 +118,8 @@ namespace SyncMaster {
 					dts.Add(dt);
 					lens.Add(curlen);
 				}
+				// A later run keeps the dates and lengths already read.
+				else TransferInfo.bgstoreone(TransferInfo.tftp.cmdsocket, files, lst.Text);
 			}
 			else {
 				files.Add("");
@@ -281,8 +283,8 @@ namespace SyncMaster {
 			}
 			i++;
 		}
-		// A true result from proccompress is treated as failure.
-		if (ret == false || (TransferInfo.compress && TransferInfo.proccompress())) {
+		// A true result from proccompress is treated as failure; a compare finding differences is none.
+		if (!TransferInfo.compare && (ret == false || (TransferInfo.compress && TransferInfo.proccompress()))) {
 			MessageBox.Show(TransferInfo.curpname + " compress and upload failed!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
 			try {
 				tform.Invoke(ab, -5, "");

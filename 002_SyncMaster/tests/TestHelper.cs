@@ -45,7 +45,8 @@ namespace SyncMaster.Tests
 			public int Closed;
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 
-			public BoxCloser()
+			// answer: the button to press, or null to close the box
+			public BoxCloser(string answer = null)
 			{
 				timer.Interval = 100;
 				timer.Tick += (o, e) =>
@@ -54,7 +55,11 @@ namespace SyncMaster.Tests
 						if (f.GetType().Name.Contains("MessageBox"))
 						{
 							Closed++;
-							f.Close();
+							Button b = f.Controls.OfType<Button>().FirstOrDefault(c => c.Text == answer);
+							if (b != null)
+								b.PerformClick();
+							else
+								f.Close();
 						}
 				};
 				timer.Start();

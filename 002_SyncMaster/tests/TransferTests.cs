@@ -63,5 +63,112 @@ namespace SyncMaster.Tests
 				Assert.True(w.profname.Enabled);
 			}
 		}
+
+		[Fact]
+		public void UploadProfileListsOnlyFilesChangedSinceTheRecord()
+		{
+			string root = TestHelper.NewDir("ftproot"), local = TestHelper.NewDir("local");
+			Directory.CreateDirectory(root + "/up");
+			Directory.CreateDirectory(local + "/sub");
+			File.WriteAllText(local + "/a.txt", "a");
+			File.WriteAllText(local + "/sub/b.txt", "b");
+			using (FtpServer ftpd = new FtpServer(root))
+			{
+				BestFtp w = TestHelper.StartMainWindow();
+				ftpd.WriteConfig(configs.configpath + "\\srv");
+				Profile("up", "srv", local, "./up", "U", "N", "R", "False", "", "");
+				transferform x = Run(w, "up");
+				Assert.Equal(new string[] { "a.txt", "sub\\b.txt" }, Rows(x));
+				TestHelper.Get<CheckBox>(x, "chkuptime").Checked = true;
+				Transfer(x, "btnupload_Click");
+				Assert.Equal("b", File.ReadAllText(root + "/up/sub/b.txt"));
+				TestHelper.Click(x, "btnclose_Click");
+
+				File.WriteAllText(local + "/a.txt", "a again");
+				File.SetLastWriteTime(local + "/a.txt", DateTime.Now.AddMinutes(5));
+				x = Run(w, "up");
+				Assert.Equal(new string[] { "a.txt" }, Rows(x));
+				TestHelper.Click(x, "btnclose_Click");
+			}
+		}
+
+		[Fact]
+		public void LocalProfileComparesAndSkipsTheSameFiles()
+		{
+			string from = TestHelper.NewDir("from"), to = TestHelper.NewDir("to");
+			File.WriteAllText(from + "/one.txt", "one");
+			File.WriteAllText(from + "/two.txt", "two");
+			BestFtp w = TestHelper.StartMainWindow();
+			Profile("copy", "", to, from, "L", "A", "R", "False", "", "");
+			transferform x = Run(w, "copy");
+			Transfer(x, "btnupload_Click");
+			Assert.Equal("two", File.ReadAllText(to + "/two.txt"));
+			File.WriteAllText(to + "/two.txt", "changed");
+			File.WriteAllText(to + "/one.txt", "one");
+			Transfer(x, "btncompare_Click");
+			Assert.Equal(new string[] { "one.txt:Same", "two.txt:Different" },
+				x.UploadView.Items.Cast<ListViewItem>().Select(i => i.Text + ":" + i.SubItems[3].Text).OrderBy(n => n).ToArray());
+			File.SetLastWriteTime(to + "/one.txt", new DateTime(2001, 1, 1));
+			Transfer(x, "btnupload_Click");
+			Assert.Equal("two", File.ReadAllText(to + "/two.txt"));
+			Assert.Equal(new DateTime(2001, 1, 1), File.GetLastWriteTime(to + "/one.txt"));
+			TestHelper.Click(x, "btnclose_Click");
+			Assert.True(w.profname.Enabled);
+		}
+
+		[Fact]
+		public void BackupProfileFillsAnHourFolderOrAZipAndRunsItsPrograms()
+		{
+			string from = TestHelper.NewDir("from"), to = TestHelper.NewDir("to"), marks = TestHelper.NewDir("marks");
+			Directory.CreateDirectory(from + "/d");
+			File.WriteAllText(from + "/d/one.txt", "one");
+			File.WriteAllText(from + "/two.txt", "two");
+			foreach (string p in new string[] { "before", "after" })
+			{
+				File.WriteAllText(marks + "/" + p + ".sh", "#!/bin/sh\ntouch " + marks + "/" + p + ".done\n");
+				System.Diagnostics.Process.Start("chmod", "+x " + marks + "/" + p + ".sh").WaitForExit();
+			}
+			BestFtp w = TestHelper.StartMainWindow();
+			string hour = string.Format("{0:yyyy-MM-dd-HH}", DateTime.Now);
+			Profile("bk", "", to, from, "L", "A", "B", "False", marks + "/before.sh", marks + "/after.sh");
+			transferform x = Run(w, "bk");
+			Assert.True(File.Exists(marks + "/before.done"));
+			Transfer(x, "btnupload_Click");
+			Assert.Equal("one", File.ReadAllText(to + "/bk." + hour + "/d/one.txt"));
+			TestHelper.WaitFor(() => File.Exists(marks + "/after.done"), 10);
+			TestHelper.Click(x, "btnclose_Click");
+
+			Profile("zip", "", to, from, "L", "A", "B", "True", "", "");
+			x = Run(w, "zip");
+			Transfer(x, "btnupload_Click");
+			using (ICSharpCode.SharpZipLib.Zip.ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile(to + "/zip_" + hour + ".zip"))
+				Assert.Equal(new string[] { "d/one.txt", "two.txt" }, z.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).OrderBy(n => n).ToArray());
+			Assert.False(Directory.Exists(BestFtp.tempdir + "/zip_" + hour));
+			TestHelper.Click(x, "btnclose_Click");
+		}
+
+		[Fact]
+		public void RecordsWindowListsShowsAndDeletesRecords()
+		{
+			BestFtp w = TestHelper.StartMainWindow();
+			Profile("p", "", "/tmp", "/tmp", "L", "A", "R", "False", "", "");
+			File.WriteAllText(configs.tspath + "\\p", "Transfer from a to b\r\n  one.txt\r\n");
+			File.WriteAllText(configs.tspath + "\\p.2026-01-02 0304", "older\r\n");
+			TestHelper.Click(w, "mnutran_Click");
+			tranform t = BestFtp.tform;
+			TestHelper.Get<ComboBox>(t, "profname").SelectedItem = "p";
+			ListView list = TestHelper.Get<ListView>(t, "tranlist"), view = TestHelper.Get<ListView>(t, "tranview");
+			Assert.Equal(new string[] { "Last transfer", "2026-01-02 0304" }, list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
+			list.Items[0].Selected = true;
+			Assert.StartsWith("Transfer from a to b at ", view.Items[0].Text);
+			Assert.Equal("  one.txt", view.Items[1].Text);
+			list.SelectedItems.Clear();
+			list.Items[1].Selected = true;
+			using (new TestHelper.BoxCloser("OK"))
+				TestHelper.Click(t, "btndel_Click");
+			Assert.False(File.Exists(configs.tspath + "\\p.2026-01-02 0304"));
+			t.Close();
+			Assert.Null(BestFtp.tform);
+		}
 	}
 }
