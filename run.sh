@@ -71,7 +71,7 @@ CONF
     exec proftpd -n -c "$etc/proftpd.conf"
     ;;
   smtpd)
-    exec python3 -m aiosmtpd -n -l 127.0.0.1:25
+    exec /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25
     ;;
   *)
     echo "usage: $0 test | start | kill | ftpd DIR PORT USER PASSWORD | smtpd" >&2

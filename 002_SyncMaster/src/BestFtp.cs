@@ -66,10 +66,10 @@ namespace SyncMaster
 			configs.scpath = configs.progpath + "\\script";
 			configs.logpath = configs.progpath + "\\log";
 			configs.extpath = configs.progpath + "\\external";
-			configs.extdnpath = configs.progpath + "\\extdone";
+			configs.extdnpath = configs.profpath;
 			tempdir = configs.progpath + "\\temp";
 			foreach (string d in new string[] { configs.progpath, configs.progpath + "\\system", configs.configpath, configs.profpath,
-				configs.tspath, configs.scpath, configs.logpath, configs.extpath, configs.extdnpath, tempdir })
+				configs.tspath, configs.scpath, configs.logpath, configs.extpath, tempdir })
 				Directory.CreateDirectory(d);
 
 			readsysconfig(configs.progpath + "\\system\\sysconfig");

@@ -463,7 +463,7 @@ namespace SyncMaster
 					client.Credentials = cred;
 				}
 				else
-					client.UseDefaultCredentials = true;
+					client.Credentials = CredentialCache.DefaultNetworkCredentials;
 
 				client.Send(msg);
 			}

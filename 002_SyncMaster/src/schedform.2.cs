@@ -94,7 +94,7 @@ namespace SyncMaster
                     MessageBox.Show("Column " + j + " missing profile name field!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     continue;
                 }
-                if (!File.Exists(configs.profpath + @"\" + pname))
+                if (pname != "System Cleanup" && !File.Exists(configs.profpath + @"\" + pname))
                 {
                     MessageBox.Show("Column " +  j + " " +  pname +" does not exist!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     continue;

@@ -2360,7 +2360,7 @@ namespace SyncMaster
 					sc.UseDefaultCredentials = false;
 					sc.Credentials = nc;
 				} else
-					sc.UseDefaultCredentials = true;
+					sc.Credentials = CredentialCache.DefaultNetworkCredentials;
 
 				sc.Send(m);
 				return " Successful!";

@@ -20,7 +20,7 @@ namespace SyncMaster.Tests
 			Assert.Same(w, BestFtp.bform);
 			Assert.Equal(home + "\\SyncMaster", configs.progpath);
 			foreach (string d in new string[] { configs.configpath, configs.profpath, configs.tspath, configs.scpath,
-				configs.logpath, configs.extpath, configs.extdnpath, BestFtp.tempdir })
+				configs.logpath, configs.extpath, BestFtp.tempdir })
 				Assert.True(Directory.Exists(d), d);
 			Assert.Equal(new int[] { 1, 2, 5 }, new int[] { BestFtp.bftp.SessionId, BestFtp.fgti.tftp.SessionId, BestFtp.bgti.tftp.SessionId });
 			Assert.Equal("..", w.lcview.Items[0].Text);

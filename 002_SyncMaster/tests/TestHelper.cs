@@ -148,4 +148,48 @@ namespace SyncMaster.Tests
 			}
 		}
 	}
+
+	// aiosmtpd on 127.0.0.1:25; Text is everything it printed of the mails it received
+	class SmtpServer : IDisposable
+	{
+		Process proc;
+		System.Text.StringBuilder text = new System.Text.StringBuilder();
+
+		public SmtpServer()
+		{
+			proc = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-u -m aiosmtpd -n -l 127.0.0.1:25")
+				{ RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+			proc.OutputDataReceived += (o, e) => { lock (text) text.AppendLine(e.Data); };
+			proc.BeginOutputReadLine();
+			for (int i = 0; i < 100; i++)
+			{
+				try
+				{
+					using (TcpClient c = new TcpClient("127.0.0.1", 25))
+						return;
+				}
+				catch
+				{
+					Thread.Sleep(100);
+				}
+			}
+			throw new Exception("aiosmtpd did not start");
+		}
+
+		public string Text
+		{
+			get { lock (text) return text.ToString(); }
+		}
+
+		public void Dispose()
+		{
+			try
+			{
+				proc.Kill();
+			}
+			catch
+			{
+			}
+		}
+	}
 }
