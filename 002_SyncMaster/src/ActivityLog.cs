@@ -111,6 +111,8 @@ public class ActivityLog
         {
             logsr.DiscardBufferedData();
             logsr.BaseStream.Seek((long)logptrs[lidx/loglpp], SeekOrigin.Begin);
+            // Counting starts before the first line of that page, as in the pass from the top.
+            lidx = lidx/loglpp*loglpp - 1;
  
             while(!logsr.EndOfStream)
             {
@@ -422,6 +424,8 @@ public class ActivityLog
             // partial line is skipped.
             if (lptr > 2) lptr-=2;
             logsr.BaseStream.Seek(lptr, SeekOrigin.Begin);
+            // At the start of the file there is no partial line to skip.
+            if (lptr == 0) lptr = -2;
 
             int cnt=0;
             while(!logsr.EndOfStream)

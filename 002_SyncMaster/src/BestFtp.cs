@@ -75,6 +75,7 @@ namespace SyncMaster
 			readsysconfig(configs.progpath + "\\system\\sysconfig");
 			pdcmd = File.Exists(exepath + "\\check") ? '1' : '0';
 			log.loginit(this);
+			reqlptr = true;
 
 			bftp = new FtpSession();
 			bftp.SessionId = 1;

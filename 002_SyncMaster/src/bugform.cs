@@ -415,15 +415,16 @@ namespace SyncMaster
 
 					if (MessageBox.Show("Erase User, Password information in config file ?","Question",MessageBoxButtons.YesNo,MessageBoxIcon.Question) == DialogResult.Yes)
 					{
-						// Only the first 2000 bytes are read. The third and fourth lines are
-						// overwritten with spaces, and the byte count stays the same so the other
-						// lines keep their positions.
+						// Only the first 2000 bytes are read. The fourth and fifth lines, user and
+						// password, are overwritten with spaces, and the byte count stays the same
+						// so the other lines keep their positions.
 						byte[] fb = new byte[2000];
 						FileStream fs = new FileStream(f+"\\config."+config.Text, FileMode.Open, FileAccess.ReadWrite);
 						int nread = fs.Read(fb, 0, fb.Length);
 						string ss = System.Text.Encoding.ASCII.GetString(fb, 0, nread);
 
 						int p = ss.IndexOf('\n');
+						p = ss.IndexOf('\n',p+1);
 						p = ss.IndexOf('\n',p+1);
 	
 						int i;

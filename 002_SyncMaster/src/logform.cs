@@ -251,6 +251,7 @@ namespace SyncMaster
     	   loglpp.Size = new System.Drawing.Size(52, 20);
     	   loglpp.TabIndex = 32;
     	   loglpp.SelectedIndexChanged += new System.EventHandler(loglpp_SelectedIndexChanged);
+    	   loglpp.TextChanged += new System.EventHandler(loglpp_TextChanged);
     	   // 
     	   // btnsearch
     	   // 

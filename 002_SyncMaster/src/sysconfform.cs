@@ -310,8 +310,8 @@ public class sysconfform : System.Windows.Forms.Form
         BestFtp.uddays = 0; // no update
       }
       BestFtp.log.savelog = savelog.Checked;
-      BestFtp.log.LogLevel = clevel.SelectedIndex;  
-      BestFtp.log.vlevel = vlevel.SelectedIndex.ToString()[0];
+      BestFtp.log.LogLevel = clevel.SelectedIndex == 0 ? 4 : clevel.SelectedIndex;
+      BestFtp.log.vlevel = (vlevel.SelectedIndex == 0 ? 4 : vlevel.SelectedIndex).ToString()[0];
       BestFtp.log.saveday = saveday.Text;
       BestFtp.log.loglpp = Convert.ToInt16(loglpp.Text);
       BestFtp.smtpsvr = smtpserver.Text;

@@ -19,9 +19,10 @@ namespace SyncMaster.Tests
 			return d;
 		}
 
-		public static BestFtp StartMainWindow()
+		// home: a data home made before, to start on it again
+		public static BestFtp StartMainWindow(string home = null)
 		{
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", NewDir("home"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home ?? NewDir("home"));
 			BestFtp w = new BestFtp();
 			w.Show();
 			Application.DoEvents();
