@@ -193,4 +193,45 @@ namespace SyncMaster.Tests
 			}
 		}
 	}
+
+	// a licence server on 127.0.0.1 that refuses every request, for BestFtp.wowserver
+	class LicenceServer : IDisposable
+	{
+		public string Url;
+		public string LastRequest;
+		System.Net.HttpListener listener = new System.Net.HttpListener();
+
+		public LicenceServer()
+		{
+			TcpListener l = new TcpListener(System.Net.IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			Url = "http://127.0.0.1:" + port + "/";
+			listener.Prefixes.Add(Url);
+			listener.Start();
+			new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						System.Net.HttpListenerContext c = listener.GetContext();
+						LastRequest = c.Request.Url.PathAndQuery;
+						byte[] b = System.Text.Encoding.ASCII.GetBytes("need a licence");
+						c.Response.OutputStream.Write(b, 0, b.Length);
+						c.Response.Close();
+					}
+				}
+				catch
+				{
+				}
+			}) { IsBackground = true }.Start();
+		}
+
+		public void Dispose()
+		{
+			listener.Close();
+		}
+	}
 }
