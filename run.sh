@@ -24,8 +24,11 @@ case "${1:-test}" in
   test)
     install
     build
+    out=$(mktemp)
     MONO_IOMAP=all timeout 900 xvfb-run -a mono "$NUGET/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-      002_SyncMaster/tests/bin/Release/net48/SyncMaster.Tests.dll -noshadow
+      002_SyncMaster/tests/bin/Release/net48/SyncMaster.Tests.dll -noshadow | tee "$out"
+    sed -nE 's/.*Total: ([0-9]+), Errors: ([0-9]+), Failed: ([0-9]+), Skipped: ([0-9]+).*/\1 \2 \3 \4/p' "$out" |
+      awk '{ printf "tests: %d passed, %d failed, %d skipped\n", $1 - $2 - $3 - $4, $2 + $3, $4 }'
     ;;
   start)
     install
