@@ -104,10 +104,7 @@ namespace SyncMaster.Tests
 					File.WriteAllText(BestFtp.exepath + "\\check", "");
 					BestFtp.pdcmd = '1';
 					BestFtp.wowserver = lic.Url;
-					TestHelper.Get<TextBox>(w, "ftpaddr").Text = "127.0.0.1";
-					TestHelper.Get<TextBox>(w, "ftpport").Text = ftpd.Port.ToString();
-					TestHelper.Get<TextBox>(w, "ftpuser").Text = "sync";
-					TestHelper.Get<TextBox>(w, "ftppword").Text = "secret";
+					MainJobsTests.Fill(w, "Ftp", "127.0.0.1", ftpd.Port, "sync", "secret");
 					using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
 					{
 						TestHelper.Click(w, "ftpconn_Click");
@@ -137,10 +134,7 @@ namespace SyncMaster.Tests
 				try
 				{
 					BestFtp.pdcmd = '1';
-					TestHelper.Get<TextBox>(w, "ftpaddr").Text = "127.0.0.1";
-					TestHelper.Get<TextBox>(w, "ftpport").Text = ftpd.Port.ToString();
-					TestHelper.Get<TextBox>(w, "ftpuser").Text = "sync";
-					TestHelper.Get<TextBox>(w, "ftppword").Text = "secret";
+					MainJobsTests.Fill(w, "Ftp", "127.0.0.1", ftpd.Port, "sync", "secret");
 					TestHelper.Click(w, "ftpconn_Click");
 					Assert.True(BestFtp.bftp.logined);
 					Assert.True(w.ftpconn.Enabled);

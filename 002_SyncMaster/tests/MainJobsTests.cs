@@ -8,7 +8,7 @@ namespace SyncMaster.Tests
 {
 	public class MainJobsTests
 	{
-		static void Fill(BestFtp w, string protocol, string addr, int port, string user, string pword)
+		internal static void Fill(BestFtp w, string protocol, string addr, int port, string user, string pword)
 		{
 			TestHelper.Get<ComboBox>(w, "cbprotocol").Text = protocol;
 			TestHelper.Get<TextBox>(w, "ftpaddr").Text = addr;
