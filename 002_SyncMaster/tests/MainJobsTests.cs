@@ -211,6 +211,10 @@ namespace SyncMaster.Tests
 						.Invoke(f, new object[] { f, new KeyPressEventArgs('\r') });
 				}
 				string[] rows = view.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
+				// Ctrl+A selects every row
+				f.GetType().GetMethod("ftpview_KeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+					.Invoke(f, new object[] { f, new KeyPressEventArgs((char)1) });
+				Assert.Equal(view.Items.Count, view.SelectedItems.Count);
 				Assert.Contains("pass " + w.encrypt("secret"), rows);
 				Assert.StartsWith("230", rows[6]);
 				Assert.StartsWith("257", rows[8]);

@@ -148,6 +148,49 @@ namespace SyncMaster.Tests
 		}
 
 		[Fact]
+		public void CompressedUploadSendsOneZip()
+		{
+			string root = TestHelper.NewDir("ftproot"), local = TestHelper.NewDir("local");
+			Directory.CreateDirectory(root + "/up");
+			Directory.CreateDirectory(local + "/sub");
+			File.WriteAllText(local + "/a.txt", "a");
+			File.WriteAllText(local + "/sub/b.txt", "b");
+			using (FtpServer ftpd = new FtpServer(root))
+			{
+				BestFtp w = TestHelper.StartMainWindow();
+				ftpd.WriteConfig(configs.configpath + "\\srv");
+				Profile("cz", "srv", local, "./up", "U", "A", "R", "True", "", "");
+				transferform x = Run(w, "cz");
+				Transfer(x, "btnupload_Click");
+				using (ICSharpCode.SharpZipLib.Zip.ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile(root + "/up/cz_fg.zip"))
+					Assert.Equal(new string[] { "a.txt", "sub/b.txt" }, z.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).OrderBy(n => n).ToArray());
+				Assert.False(File.Exists(root + "/up/a.txt"));
+				TestHelper.Click(x, "btnclose_Click");
+			}
+		}
+
+		[Fact]
+		public void BackupsWindowShowsAProfilesFoldersAndItems()
+		{
+			BestFtp w = TestHelper.StartMainWindow();
+			Profile("bk", "", "/backups", "/data", "L", "A", "B", "True", "", "", "+r docs");
+			TestHelper.Click(w, "mnubackup_Click");
+			tranform t = BestFtp.bkform;
+			using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
+			{
+				// the folder opens in Windows' explorer, which is not on this machine
+				TestHelper.Get<ComboBox>(t, "profname").SelectedItem = "bk";
+				Assert.Equal(1, boxes.Closed);
+			}
+			Assert.Equal("/data", TestHelper.Get<Label>(t, "lblfromdir").Text);
+			Assert.Equal("/backups", TestHelper.Get<Label>(t, "lbltodir").Text);
+			Assert.True(TestHelper.Get<CheckBox>(t, "cbcompress").Checked);
+			Assert.Equal("+r docs", TestHelper.Get<ListView>(t, "tranview").Items[0].Text);
+			t.Close();
+			Assert.Null(BestFtp.bkform);
+		}
+
+		[Fact]
 		public void RecordsWindowListsShowsAndDeletesRecords()
 		{
 			BestFtp w = TestHelper.StartMainWindow();
