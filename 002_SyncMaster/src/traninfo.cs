@@ -199,8 +199,9 @@ namespace SyncMaster
 			}
 
 			
+			// Without a schedule file an external profile may still be queued.
 			if (!File.Exists(tspath))
-				return;
+				goto queued;
 
 			FileStream fs = new FileStream(tspath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 			StreamReader tssr = new StreamReader(fs);
@@ -300,6 +301,7 @@ namespace SyncMaster
 			}
 			tssr.Close();
 
+			queued:
 			if (BestFtp.scheds.Count > 0)
 			{
 				// Sorting by ts puts the soonest job first, and only that one is counted down by

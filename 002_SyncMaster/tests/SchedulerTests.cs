@@ -206,7 +206,6 @@ namespace SyncMaster.Tests
 			string from = TestHelper.NewDir("from"), to = TestHelper.NewDir("to");
 			File.WriteAllText(from + "/e.txt", "e");
 			BestFtp w = TestHelper.StartMainWindow();
-			Sched();
 			BestFtp.allowext = true;
 			w.setextwatch();
 			TransferTests.Profile("tmp", "", to, from, "L", "A", "R", "False", "", "");
