@@ -82,10 +82,7 @@ namespace SyncMaster.Tests
 				BestFtp.smtpsvr = "127.0.0.1";
 				ftpd.WriteConfig(configs.configpath + "\\srv");
 				TransferTests.Profile("bgp", "srv", local, "./data", "D", "A", "R", "False", "", "");
-				string[] lines = File.ReadAllLines(configs.profpath + "\\bgp");
-				lines[9] = "me@example.org";
-				lines[10] = "True";
-				File.WriteAllText(configs.profpath + "\\bgp", string.Join("\r\n", lines) + "\r\n");
+				TransferTests.EditProfile("bgp", l => { l[9] = "me@example.org"; l[10] = "True"; });
 				Sched("bgp\t" + When(DateTime.Now.AddDays(-3)) + "\tMonthly\tNo");
 				BestFtp.bgti.schedinit();
 				Assert.StartsWith("bgp starts at ", w.bgprofname.Text);
@@ -128,9 +125,7 @@ namespace SyncMaster.Tests
 			put(to + "/samebytes.txt", "same", t);
 			BestFtp w = TestHelper.StartMainWindow();
 			TransferTests.Profile("bs", "", to, from, "L", "A", "F", "False", "", "");
-			string[] lines = File.ReadAllLines(configs.profpath + "\\bs");
-			lines[11] = "True";
-			File.WriteAllText(configs.profpath + "\\bs", string.Join("\r\n", lines) + "\r\n");
+			TransferTests.EditProfile("bs", l => { l[11] = "True"; });
 			Sched("bs\t" + When(DateTime.Now.AddDays(-3)) + "\tEvery 1 days\tNo");
 			BestFtp.bgti.schedinit();
 			RunDue();
@@ -162,8 +157,7 @@ namespace SyncMaster.Tests
 			BestFtp.bgti.schedinit();
 			RunDue();
 			string zip = to + "/bz_" + string.Format("{0:yyyy-MM-dd-HH}", DateTime.Now) + ".zip";
-			using (ICSharpCode.SharpZipLib.Zip.ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
-				Assert.Equal(new string[] { "d/one.txt", "two.txt" }, z.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).OrderBy(n => n).ToArray());
+			Assert.Equal(new string[] { "d/one.txt", "two.txt" }, TestHelper.ZipNames(zip));
 			Assert.True(File.Exists(configs.tspath + "\\bz"));
 		}
 

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SyncMaster.Tests
 {
-	// Starts the main window on a fresh data folder, and a local ProFTPD when a test needs one.
+	// Starts the main window on a fresh data folder; the servers below start through run.sh.
 	static class TestHelper
 	{
 		public static string NewDir(string name)
@@ -27,6 +27,50 @@ namespace SyncMaster.Tests
 			w.Show();
 			Application.DoEvents();
 			return w;
+		}
+
+		public static int FreePort()
+		{
+			TcpListener l = new TcpListener(System.Net.IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		public static void WaitForPort(int port, string what)
+		{
+			for (int i = 0; i < 100; i++)
+			{
+				try
+				{
+					using (TcpClient c = new TcpClient("127.0.0.1", port))
+						return;
+				}
+				catch
+				{
+					Thread.Sleep(100);
+				}
+			}
+			throw new Exception(what + " did not start");
+		}
+
+		// the project's run.sh with args, its output read by the caller
+		public static Process RunSh(string args)
+		{
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "run.sh")))
+				dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+			ProcessStartInfo si = new ProcessStartInfo("bash", Path.Combine(dir, "run.sh") + " " + args)
+				{ RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+			si.EnvironmentVariables["PYTHONUNBUFFERED"] = "1";
+			return Process.Start(si);
+		}
+
+		public static string[] ZipNames(string zip)
+		{
+			using (ICSharpCode.SharpZipLib.Zip.ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
+				return z.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).OrderBy(n => n).ToArray();
 		}
 
 		public static void WaitFor(Func<bool> cond, int seconds)
@@ -99,35 +143,9 @@ namespace SyncMaster.Tests
 
 		public FtpServer(string root)
 		{
-			TcpListener l = new TcpListener(System.Net.IPAddress.Loopback, 0);
-			l.Start();
-			Port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			string etc = TestHelper.NewDir("ftpd");
-			Process pw = Process.Start(new ProcessStartInfo("ftpasswd", "--passwd --file=" + etc + "/passwd --name=sync --uid=0 --gid=0 --home=" + root + " --shell=/bin/false --stdin")
-				{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false });
-			pw.StandardInput.WriteLine("secret");
-			pw.StandardInput.Close();
-			pw.WaitForExit();
-			File.WriteAllText(etc + "/proftpd.conf", "ServerType standalone\nDefaultAddress 127.0.0.1\nPort " + Port +
-				"\nUser root\nGroup root\nAuthUserFile " + etc + "/passwd\nAuthOrder mod_auth_file.c\nRequireValidShell off\nRootLogin on\nUseFtpUsers off\n" +
-				"DefaultRoot ~\nUseIPv6 off\nPidFile " + etc + "/pid\nScoreboardFile " + etc + "/scoreboard\nDelayTable none\nWtmpLog off\n" +
-				"<Directory />\n  AllowOverwrite on\n</Directory>\n");
-			proc = Process.Start(new ProcessStartInfo("proftpd", "-n -c " + etc + "/proftpd.conf")
-				{ RedirectStandardError = true, RedirectStandardOutput = true, UseShellExecute = false });
-			for (int i = 0; i < 100; i++)
-			{
-				try
-				{
-					using (TcpClient c = new TcpClient("127.0.0.1", Port))
-						return;
-				}
-				catch
-				{
-					Thread.Sleep(100);
-				}
-			}
-			throw new Exception("proftpd did not start");
+			Port = TestHelper.FreePort();
+			proc = TestHelper.RunSh("ftpd " + root + " " + Port + " sync secret");
+			TestHelper.WaitForPort(Port, "proftpd");
 		}
 
 		// a server config in the format svrinfo.savesvrinfo writes
@@ -158,23 +176,10 @@ namespace SyncMaster.Tests
 
 		public SmtpServer()
 		{
-			proc = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-u -m aiosmtpd -n -l 127.0.0.1:25")
-				{ RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+			proc = TestHelper.RunSh("smtpd");
 			proc.OutputDataReceived += (o, e) => { lock (text) text.AppendLine(e.Data); };
 			proc.BeginOutputReadLine();
-			for (int i = 0; i < 100; i++)
-			{
-				try
-				{
-					using (TcpClient c = new TcpClient("127.0.0.1", 25))
-						return;
-				}
-				catch
-				{
-					Thread.Sleep(100);
-				}
-			}
-			throw new Exception("aiosmtpd did not start");
+			TestHelper.WaitForPort(25, "aiosmtpd");
 		}
 
 		public string Text
@@ -203,11 +208,7 @@ namespace SyncMaster.Tests
 
 		public LicenceServer()
 		{
-			TcpListener l = new TcpListener(System.Net.IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			Url = "http://127.0.0.1:" + port + "/";
+			Url = "http://127.0.0.1:" + TestHelper.FreePort() + "/";
 			listener.Prefixes.Add(Url);
 			listener.Start();
 			new Thread(() =>

@@ -15,11 +15,7 @@ namespace SyncMaster.Tests
 			TestHelper.StartMainWindow();
 			TransferTests.Profile("p", "", "/l", "./r", "U", "A", "F", "True", "/bin/before", "/bin/after",
 				"+r rdir", "-r rdir\\old", "+d ddir", "-d ddir\\tmp", "+f a.txt", "-f b.txt");
-			string[] lines = File.ReadAllLines(configs.profpath + "\\p");
-			lines[9] = "me@example.org";
-			lines[10] = "True";
-			lines[14] = "login";
-			File.WriteAllText(configs.profpath + "\\p", string.Join("\r\n", lines) + "\r\n");
+			TransferTests.EditProfile("p", l => { l[9] = "me@example.org"; l[10] = "True"; l[14] = "login"; });
 
 			traninfo ti = new traninfo();
 			ti.tftp.SessionId = 5;

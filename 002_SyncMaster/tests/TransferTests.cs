@@ -16,6 +16,15 @@ namespace SyncMaster.Tests
 				compress, "", "False", "False", before, after, "" }.Concat(items)) + "\r\n");
 		}
 
+		// changes lines of a profile written by Profile
+		internal static void EditProfile(string name, Action<string[]> edit)
+		{
+			string file = configs.profpath + "\\" + name;
+			string[] lines = File.ReadAllLines(file);
+			edit(lines);
+			File.WriteAllText(file, string.Join("\r\n", lines) + "\r\n");
+		}
+
 		internal static transferform Run(BestFtp w, string name)
 		{
 			TestHelper.Click(w, "profname_DropDown");
@@ -141,8 +150,7 @@ namespace SyncMaster.Tests
 			Profile("zip", "", to, from, "L", "A", "B", "True", "", "");
 			x = Run(w, "zip");
 			Transfer(x, "btnupload_Click");
-			using (ICSharpCode.SharpZipLib.Zip.ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile(to + "/zip_" + hour + ".zip"))
-				Assert.Equal(new string[] { "d/one.txt", "two.txt" }, z.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).OrderBy(n => n).ToArray());
+			Assert.Equal(new string[] { "d/one.txt", "two.txt" }, TestHelper.ZipNames(to + "/zip_" + hour + ".zip"));
 			Assert.False(Directory.Exists(BestFtp.tempdir + "/zip_" + hour));
 			TestHelper.Click(x, "btnclose_Click");
 		}
@@ -162,8 +170,7 @@ namespace SyncMaster.Tests
 				Profile("cz", "srv", local, "./up", "U", "A", "R", "True", "", "");
 				transferform x = Run(w, "cz");
 				Transfer(x, "btnupload_Click");
-				using (ICSharpCode.SharpZipLib.Zip.ZipFile z = new ICSharpCode.SharpZipLib.Zip.ZipFile(root + "/up/cz_fg.zip"))
-					Assert.Equal(new string[] { "a.txt", "sub/b.txt" }, z.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).OrderBy(n => n).ToArray());
+				Assert.Equal(new string[] { "a.txt", "sub/b.txt" }, TestHelper.ZipNames(root + "/up/cz_fg.zip"));
 				Assert.False(File.Exists(root + "/up/a.txt"));
 				TestHelper.Click(x, "btnclose_Click");
 			}
