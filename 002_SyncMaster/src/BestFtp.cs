@@ -523,91 +523,61 @@ namespace SyncMaster
 			}
 		}
 
+		// each of these windows opens once: a second choice brings the open one forward
+		private static void showone<T>(ref T f, Func<T> make) where T : Form
+		{
+			if (f == null)
+			{
+				f = make();
+				f.Show();
+			}
+			else
+				f.Activate();
+		}
+
 		private void mnuftp_Click(object sender, EventArgs e)
 		{
-			if (fform == null)
-				new FtpForm().Show();
-			else
-				fform.Activate();
+			showone(ref fform, () => new FtpForm());
 		}
 
 		private void mnusched_Click(object sender, EventArgs e)
 		{
-			if (sform == null)
-			{
-				sform = new schedform(this);
-				sform.Show();
-			}
-			else
-				sform.Activate();
+			showone(ref sform, () => new schedform(this));
 		}
 
 		private void mnuschstat_Click(object sender, EventArgs e)
 		{
-			if (schsform == null)
-			{
-				schsform = new schedstatform(this);
-				schsform.Show();
-			}
-			else
-				schsform.Activate();
+			showone(ref schsform, () => new schedstatform(this));
 		}
 
 		private void mnutran_Click(object sender, EventArgs e)
 		{
-			if (tform == null)
-			{
-				tform = new tranform(this, false);
-				tform.Show();
-			}
-			else
-				tform.Activate();
+			showone(ref tform, () => new tranform(this, false));
 		}
 
 		private void mnubackup_Click(object sender, EventArgs e)
 		{
-			if (bkform == null)
-			{
-				bkform = new tranform(this, true);
-				bkform.Show();
-			}
-			else
-				bkform.Activate();
+			showone(ref bkform, () => new tranform(this, true));
 		}
 
 		private void mnulog_Click(object sender, EventArgs e)
 		{
-			if (lform == null)
+			showone(ref lform, () =>
 			{
 				if (reqlptr)
 					log.getptrs();
-				lform = new logform(this);
-				lform.Show();
-			}
-			else
-				lform.Activate();
+				return new logform(this);
+			});
 		}
 
 		private void mnusysconf_Click(object sender, EventArgs e)
 		{
-			if (scform == null)
-			{
-				scform = new sysconfform();
-				scform.Show();
-			}
-			else
-				scform.Activate();
+			showone(ref scform, () => new sysconfform());
 		}
 
 		private void mnubug_Click(object sender, EventArgs e)
 		{
-			if (ldbform == null)
-			{
-				ldbform = new bugform();
-				ldbform.Show();
-			}
-			else
-				ldbform.Activate();
+			showone(ref ldbform, () => new bugform());
 		}
 
 		private void mnuact_Click(object sender, EventArgs e)
@@ -735,13 +705,7 @@ namespace SyncMaster
 
 		public void startpurchase()
 		{
-			if (wform == null)
-			{
-				wform = new webform();
-				wform.Show();
-			}
-			else
-				wform.Activate();
+			showone(ref wform, () => new webform());
 		}
 	}
 }
