@@ -296,6 +296,7 @@ public class ListViewSched : ListView
         {
             pname.Size = new System.Drawing.Size(right-left, item.Bounds.Bottom-item.Bounds.Top);
             pname.Location = new System.Drawing.Point(left, item.Bounds.Y);
+            overitems(pname);
             pname.Show();
             pname.Text = subItemText;
             pname.SelectAll();
@@ -304,6 +305,7 @@ public class ListViewSched : ListView
         {
             frequencyCombo.Size = new System.Drawing.Size(right-left, item.Bounds.Bottom-item.Bounds.Top);
             frequencyCombo.Location = new System.Drawing.Point(left, item.Bounds.Y);
+            overitems(frequencyCombo);
             frequencyCombo.Show();
             frequencyCombo.Text = subItemText;
             // Row index from pixels, e.g. top 57 with header 23 and row height 17 gives row 2;
@@ -321,15 +323,16 @@ public class ListViewSched : ListView
                 DateTime dt = DateTime.Now;
                 ptime.Text = string.Format("{0:MM-dd-yyyy HH:mm}",dt);
             }
-            // Row index taken with a fixed 17-pixel row and no header offset, unlike the frequency
-            // editor.
-            ptimesel = item.Bounds.Top / 17;
+            // Row index from pixels, as for the frequency editor.
+            ptimesel = (item.Bounds.Top - coheight)/itmheight;
+            overitems(ptime);
             ptime.Show();
             ptime.Focus();
         }
         else if (name.Contains("Pau"))
         {
             ppause.Location = new System.Drawing.Point(left, item.Bounds.Y);
+            overitems(ppause);
             ppause.Show();
             ppause.Text = subItemText;
             ppause.SelectAll();
@@ -339,6 +342,21 @@ public class ListViewSched : ListView
             if(pdel.Checked) pdel.Checked = false;
             else pdel.Checked = true;
         }
+    }
+
+    /// <summary>
+    /// Mono raises its own item window over the editors while it handles the double click; added
+    /// again once the click is over, an editor shows over the cell.
+    /// </summary>
+    private void overitems(Control editor)
+    {
+        BeginInvoke((MethodInvoker) delegate
+        {
+            bool focused = editor.Focused;
+            Controls.Remove(editor);
+            Controls.Add(editor);
+            if (focused) editor.Focus();
+        });
     }
 
     /// <summary>

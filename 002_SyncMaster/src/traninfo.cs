@@ -134,14 +134,16 @@ namespace SyncMaster
 			
 			string tspath = configs.progpath + @"\sched";
 
-			if (BestFtp.scheds.Count > 0)
-				BestFtp.scheds.Clear();
+			// Queued external profiles stay in the queue until they have run.
+			for (int i = BestFtp.scheds.Count - 1; i >= 0; i--)
+				if (((sched) BestFtp.scheds[i]).freq != "External")
+					BestFtp.scheds.RemoveAt(i);
 
 			if (bgupstatevent == null)
 				bgupstatevent += new bgupstattype(bgupstat);
 
-			// The timer handler is attached only on the first call; later calls just stop the
-			// timer before the queue is rebuilt.
+			// The timer handler is attached once (OnInit); later calls just stop the timer before
+			// the queue is rebuilt.
 			if (firsttime)
 				OnInit();
 			else
@@ -289,6 +291,9 @@ namespace SyncMaster
 				} catch {
 					BestFtp.log.LogError(2, "Invalid schedule entry - " + line);
 				}
+				// A start still ahead runs at that start; the frequency counts from the last run.
+				if (tt >= now)
+					dt = tt;
 
 				// Overdue jobs get one tick (1 minute) instead of a negative interval, because the
 				// countdown only moves in whole ticks.
@@ -330,6 +335,7 @@ namespace SyncMaster
 				}
 				OnStart();
 			} else {
+				curpname = null; // no job to run
 				if (firsttime)
 				{
 					BestFtp.bform.bgprofname.Text = "None";
@@ -2619,8 +2625,9 @@ namespace SyncMaster
 			if (curts <= new TimeSpan(0))
 			{
 				// The timer is stopped while a job runs so ticks do not pile up during a long
-				// transfer. schedinit rebuilds the queue, and the timer is restarted.
+				// transfer. schedinit rebuilds the queue, and restarts the timer when it holds a job.
 				OnStop();
+				BestFtp.scheds.RemoveAt(0); // the job that runs now leaves the queue
 				if (curpname == "System Cleanup")
 					BestFtp.bform.docleanup();
 				else
@@ -2629,13 +2636,13 @@ namespace SyncMaster
 				if(curpname != null)
 				{
 					BestFtp.bgti.schedinit();
-					OnStart();
 				}
 			}
 		}
 
 		public void OnInit()
 		{
+			stimer.Elapsed -= new System.Timers.ElapsedEventHandler(schedelapsed); // attached once
 			stimer.Elapsed += new System.Timers.ElapsedEventHandler(schedelapsed);
 			stimer.Interval = tickts.TotalMilliseconds;
 		}

@@ -19,12 +19,14 @@ namespace SyncMaster.Tests
 			File.WriteAllText(configs.progpath + "\\sched", BestFtp.version + "\n" + string.Join("", rows.Select(r => r + "\n")));
 		}
 
-		// the timer's tick once the first entry has come due
-		static void RunDue()
+		// the timer's tick once the first entry has come due; true when the timer goes on after it
+		static bool RunDue()
 		{
 			BestFtp.bgti.curts = new TimeSpan(0);
 			typeof(traninfo).GetMethod("schedelapsed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(BestFtp.bgti, new object[] { null, null });
+			bool running = BestFtp.bgti.stimer.Enabled;
 			BestFtp.bgti.OnStop();
+			return running;
 		}
 
 		static traninfo.sched Entry(string name)
@@ -50,6 +52,16 @@ namespace SyncMaster.Tests
 				for (int i = 0; i < 4; i++)
 					lvi.SubItems[i + 1].Text = r[i];
 			}
+			// the start time editor opened on row 0 writes into row 0
+			ListViewSched v = f.schedview;
+			v.Items[0].SubItems[2].Text = "";
+			v.ListViewMouseDown(v, new MouseEventArgs(MouseButtons.Left, 2, v.Columns[0].Width + v.Columns[1].Width + 5, v.Items[0].Bounds.Top + 2, 0));
+			v.ListViewDoubleClick(v, EventArgs.Empty);
+			v.ptime.Text = rows[0][1];
+			v.GetType().GetMethod("ptime_KeyUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(v, new object[] { v, null });
+			v.Items[0].Focused = true;
+			v.pflush();
+			Assert.Equal(new string[] { rows[0][1], rows[1][1] }, new string[] { v.Items[0].SubItems[2].Text, v.Items[1].SubItems[2].Text });
 			f.schedview.Items[5].Checked = true;
 			using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
 			{
@@ -195,23 +207,45 @@ namespace SyncMaster.Tests
 		}
 
 		[Fact]
-		public void ExternalProfileIsQueuedMovedAndRun()
+		public void ExternalProfilesDroppedTogetherAreQueuedMovedAndRunOnce()
 		{
-			string from = TestHelper.NewDir("from"), to = TestHelper.NewDir("to");
+			string from = TestHelper.NewDir("from"), to = TestHelper.NewDir("to"), to2 = TestHelper.NewDir("to");
 			File.WriteAllText(from + "/e.txt", "e");
 			BestFtp w = TestHelper.StartMainWindow();
 			BestFtp.allowext = true;
 			w.setextwatch();
 			TransferTests.Profile("tmp", "", to, from, "L", "A", "R", "False", "", "");
+			TransferTests.Profile("tmp2", "", to2, from, "L", "A", "R", "False", "", "");
 			File.Move(configs.profpath + "\\tmp", configs.extpath + "\\ext");
-			TestHelper.WaitFor(() => BestFtp.scheds.Cast<traninfo.sched>().Any(s => s.pname == "ext"), 30);
+			File.Move(configs.profpath + "\\tmp2", configs.extpath + "\\ext2");
+			TestHelper.WaitFor(() => BestFtp.scheds.Count == 2, 30);
 			Assert.Equal("External", Entry("ext").freq);
 			Assert.True(File.Exists(configs.profpath + "\\ext"));
 			Assert.False(File.Exists(configs.extpath + "\\ext"));
-			RunDue();
+			Assert.True(RunDue());
+			// with the queue empty no job is left to run
+			Assert.False(RunDue());
 			Assert.Equal("e", File.ReadAllText(to + "/e.txt"));
+			Assert.Equal("e", File.ReadAllText(to2 + "/e.txt"));
+			Assert.Empty(BestFtp.scheds);
+			Assert.Null(BestFtp.bgti.curpname);
 			w.extwatch.EnableRaisingEvents = false;
 			BestFtp.allowext = false;
+		}
+
+		[Fact]
+		public void StartedWithNoScheduleEachTickCountsOneMinute()
+		{
+			BestFtp w = TestHelper.StartMainWindow();
+			BestFtp.bgti.schedinit();
+			Sched("p\t" + When(DateTime.Now.AddMinutes(10)) + "\tMonthly\tNo");
+			BestFtp.bgti.schedinit();
+			TimeSpan before = BestFtp.bgti.curts;
+			BestFtp.bgti.stimer.AutoReset = false;
+			BestFtp.bgti.stimer.Interval = 100;
+			System.Threading.Thread.Sleep(500);
+			Assert.Equal(before - new TimeSpan(0, 1, 0), BestFtp.bgti.curts);
+			BestFtp.bgti.OnStop();
 		}
 
 		[Fact]
@@ -219,18 +253,23 @@ namespace SyncMaster.Tests
 		{
 			BestFtp w = TestHelper.StartMainWindow();
 			DateTime tt = DateTime.Today.AddDays(2).AddHours(9).AddMinutes(15), past = DateTime.Today.AddDays(-5).AddHours(6);
-			File.WriteAllText(configs.tspath + "\\withrec", "");
 			DateTime rec = DateTime.Now.AddHours(-2);
-			File.SetLastWriteTime(configs.tspath + "\\withrec", rec);
-			Sched("monthly\t" + When(tt) + "\tMonthly\tNo", "days\t" + When(tt) + "\tEvery 3 days\tNo", "hours\t" + When(tt) + "\tEvery 2:30\tNo",
+			rec = rec.AddTicks(-(rec.Ticks % TimeSpan.TicksPerSecond));
+			foreach (string r in new string[] { "withrec", "hours", "monthly" })
+			{
+				File.WriteAllText(configs.tspath + "\\" + r, "");
+				File.SetLastWriteTime(configs.tspath + "\\" + r, rec);
+			}
+			Sched("ahead\t" + When(tt) + "\tEvery 3 days\tNo", "monthly\t" + When(past) + "\tMonthly\tNo", "hours\t" + When(past) + "\tEvery 2:30\tNo",
 				"off\t" + When(tt) + "\tMonthly\tYes", "bad\tno time\tMonthly\tNo", "withrec\t" + When(past) + "\tEvery 1 days\tNo",
 				"norec\t" + When(past) + "\tMonthly\tNo");
 			BestFtp.bgti.schedinit();
 			BestFtp.bgti.OnStop();
 			DateTime now = BestFtp.bgti.now;
-			Assert.Equal(tt.AddMonths(1) - now, Entry("monthly").ts);
-			Assert.Equal(tt.AddDays(3) - now, Entry("days").ts);
-			Assert.Equal(tt.AddHours(2.5) - now, Entry("hours").ts);
+			// a start still ahead runs at that start; a start passed counts from the last run
+			Assert.Equal(tt - now, Entry("ahead").ts);
+			Assert.Equal(rec.Date.AddHours(6).AddMonths(1) - now, Entry("monthly").ts);
+			Assert.Equal(rec.AddHours(2.5) - now, Entry("hours").ts);
 			Assert.Equal(rec.Date.AddHours(6).AddDays(1) - now, Entry("withrec").ts);
 			Assert.Equal(new TimeSpan(0, 1, 0), Entry("norec").ts);
 			Assert.DoesNotContain(BestFtp.scheds.Cast<traninfo.sched>(), s => s.pname == "off" || s.pname == "bad");
