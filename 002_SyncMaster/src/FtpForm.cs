@@ -356,6 +356,7 @@ namespace SyncMaster
                             error = true;
                         }
                     }
+                    if (error) goto default;
                     li = ftpview.Items.Add("");
                     li.SubItems.Add(fcmd);
                     if (!ftpcommand.Items.Contains(arrayc[0]))

@@ -161,7 +161,7 @@ namespace SyncMaster
 				tranlist.Items.Add("Last transfer");
 			foreach (FileInfo f in fns)
 			{
-				if (f.Name.Contains(pn + "."))
+				if (f.Name.StartsWith(pn + "."))
 					tranlist.Items.Add(f.Name.Substring(f.Name.IndexOf('.') + 1));
 			}
 		}

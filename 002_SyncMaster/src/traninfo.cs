@@ -522,6 +522,7 @@ namespace SyncMaster
 			if (udbgprbevent == null)
 				udbgprbevent += new udbgprbeventtype(udbgprb);
 			curdir = "";
+			cmpdir = '\0'; // no compress state from the last run
 
 			lv = thislv;
 			errcnt = filecnt = 0;
@@ -1657,9 +1658,9 @@ namespace SyncMaster
 
 			foreach (FileInfo file in fis)
 			{
-				// Any file whose name contains the profile name plus "." is a dated copy. It is
+				// Any file whose name starts with the profile name plus "." is a dated copy. It is
 				// deleted once its age exceeds the profile's day count (default 30).
-				if (file.Name.Contains(curpname + ".") && (DateTime.Now.Subtract(file.LastWriteTime) > chkts))
+				if (file.Name.StartsWith(curpname + ".") && (DateTime.Now.Subtract(file.LastWriteTime) > chkts))
 				{
 					File.Delete(configs.tspath + @"\" + file.Name);
 				}

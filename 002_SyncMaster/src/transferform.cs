@@ -101,9 +101,9 @@ namespace SyncMaster {
 				long curlen = 0;
 				if (compared) {
 					// After a compare, rows whose status starts with 'S' ("Same") are skipped and
-					// only the others are transferred.
+					// only the others are transferred, named as without a compare.
 					if (lst.SubItems[3].Text[0] == 'S') files.Add("");
-					else files.Add(lst.Text);
+					else TransferInfo.bgstoreone(TransferInfo.tftp.cmdsocket, files, lst.Text);
 				}
 				else if (totalf == 0) {
 					DateTime dt = DateTime.Parse(lst.SubItems[2].Text);

@@ -204,11 +204,16 @@ namespace SyncMaster.Tests
 				FtpForm f = BestFtp.fform;
 				ComboBox cmd = TestHelper.Get<ComboBox>(f, "ftpcommand");
 				ListView view = TestHelper.Get<ListView>(f, "ftpview");
-				foreach (string c in new string[] { "port " + ftpd.Port, "open 127.0.0.1", "user sync", "pass secret", "PWD" })
+				using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
 				{
-					cmd.Text = c;
-					f.GetType().GetMethod("ftpcommand_KeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-						.Invoke(f, new object[] { f, new KeyPressEventArgs('\r') });
+					// a bad port is refused with a message and not kept
+					foreach (string c in new string[] { "port abc", "port " + ftpd.Port, "open 127.0.0.1", "user sync", "pass secret", "PWD" })
+					{
+						cmd.Text = c;
+						f.GetType().GetMethod("ftpcommand_KeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+							.Invoke(f, new object[] { f, new KeyPressEventArgs('\r') });
+					}
+					Assert.Equal(1, boxes.Closed);
 				}
 				string[] rows = view.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
 				// Ctrl+A selects every row

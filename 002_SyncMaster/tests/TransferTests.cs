@@ -173,6 +173,34 @@ namespace SyncMaster.Tests
 				Assert.Equal(new string[] { "a.txt", "sub/b.txt" }, TestHelper.ZipNames(root + "/up/cz_fg.zip"));
 				Assert.False(File.Exists(root + "/up/a.txt"));
 				TestHelper.Click(x, "btnclose_Click");
+
+				// a local copy after it keeps its sub-folders
+				string to = TestHelper.NewDir("to");
+				Profile("l", "", to, local, "L", "A", "R", "False", "", "");
+				x = Run(w, "l");
+				Transfer(x, "btnupload_Click");
+				Assert.Equal("b", File.ReadAllText(to + "/sub/b.txt"));
+				TestHelper.Click(x, "btnclose_Click");
+			}
+		}
+
+		[Fact]
+		public void UploadAfterACompareKeepsSubFolders()
+		{
+			string root = TestHelper.NewDir("ftproot"), local = TestHelper.NewDir("local");
+			Directory.CreateDirectory(root + "/up");
+			Directory.CreateDirectory(local + "/sub");
+			File.WriteAllText(local + "/sub/s1.txt", "s1");
+			using (FtpServer ftpd = new FtpServer(root))
+			{
+				BestFtp w = TestHelper.StartMainWindow();
+				ftpd.WriteConfig(configs.configpath + "\\srv");
+				Profile("upc", "srv", local, "./up", "U", "A", "R", "False", "", "");
+				transferform x = Run(w, "upc");
+				Transfer(x, "btncompare_Click");
+				Transfer(x, "btnupload_Click");
+				Assert.Equal("s1", File.ReadAllText(root + "/up/sub/s1.txt"));
+				TestHelper.Click(x, "btnclose_Click");
 			}
 		}
 
@@ -204,6 +232,12 @@ namespace SyncMaster.Tests
 			Profile("p", "", "/tmp", "/tmp", "L", "A", "R", "False", "", "");
 			File.WriteAllText(configs.tspath + "\\p", "Transfer from a to b\r\n  one.txt\r\n");
 			File.WriteAllText(configs.tspath + "\\p.2026-01-02 0304", "older\r\n");
+			// another profile's records, old enough to go
+			File.WriteAllText(configs.tspath + "\\bigp.2026-01-01 0000", "");
+			File.SetLastWriteTime(configs.tspath + "\\bigp.2026-01-01 0000", DateTime.Now.AddDays(-40));
+			BestFtp.fgti.curpname = "p";
+			BestFtp.fgti.checklist();
+			Assert.True(File.Exists(configs.tspath + "\\bigp.2026-01-01 0000"));
 			TestHelper.Click(w, "mnutran_Click");
 			tranform t = BestFtp.tform;
 			TestHelper.Get<ComboBox>(t, "profname").SelectedItem = "p";
