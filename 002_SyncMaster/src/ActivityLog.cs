@@ -116,8 +116,8 @@ public class ActivityLog
  
             while(!logsr.EndOfStream)
             {
-                // The first pass compares against the upper-cased line, so pat is expected to be
-                // upper case; the wrap-around pass below keeps the original case.
+                // Both passes compare against the upper-cased line, so pat is expected to be
+                // upper case.
                 line = logsr.ReadLine().ToUpper(); lidx++;
                 // A one-character pattern only matches the first character, which is the level
                 // digit.
@@ -134,7 +134,7 @@ public class ActivityLog
             lidx = -1;
             while(!logsr.EndOfStream)
             {
-                line = logsr.ReadLine(); lidx++;
+                line = logsr.ReadLine().ToUpper(); lidx++;
                 if ((ptrn_len == 1 && line[0] == pat[0])|| (ptrn_len > 1 && line.Contains(pat)))
                 {
                     curpage = lidx/loglpp;
@@ -161,8 +161,8 @@ public class ActivityLog
     }
 
     /// <summary>
-    /// Rewrites the log through a .tmp file; level '0' with num &gt;= 0 drops everything before the
-    /// current page, any other level drops lines at that level before the limit.
+    /// Rewrites the log through a .tmp file; level '0' with num &gt;= 0 drops the num lines before
+    /// the selected row, any other level drops lines at that level before the limit.
     /// </summary>
     public void clearlog(char lvl, int num)
     {
@@ -200,6 +200,7 @@ public class ActivityLog
         File.Move(logfile+".tmp", logfile);
 
         openlog();
+        getptrs();
         getlog(BestFtp.lform.logview);
     }
 
@@ -235,6 +236,9 @@ public class ActivityLog
                 { 
                     logsr.DiscardBufferedData(); 
                     logsr.BaseStream.Seek(lmt, SeekOrigin.Begin);
+                    // The pages before are skipped; num counts on from the page start.
+                    posd = lmt;
+                    num -= curpage * loglpp - 1;
                 }
                 else 
                 { 
@@ -606,8 +610,8 @@ public class ActivityLog
         if (bform.InvokeRequired && ft)
         {
             ft = false;
-            bglog(level, msg);
             filelock = false;
+            bglog(level, msg);
         }
         else
         {

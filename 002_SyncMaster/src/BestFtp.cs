@@ -646,7 +646,7 @@ namespace SyncMaster
 				log.LogError(1, x.Message);
 				return;
 			}
-			Application.Exit();
+			Close();
 		}
 
 		// a login was refused by the licence server: the transfer controls are turned off

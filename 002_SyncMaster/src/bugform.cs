@@ -394,7 +394,7 @@ namespace SyncMaster
 
 				if (attach.Text != "")
 				{
-					string[] files = attach.Text.Split(',');
+					string[] files = attach.Text.Split(',').Select(n => n.Trim()).ToArray();
 					for (int i = 0; i < files.Count(); i++) 
 					{
 						string fn = f + "\\" + Path.GetFileName(files[i]);

@@ -494,7 +494,10 @@ namespace SyncMaster
         clevel.SelectedIndex = log.LogLevel == 4 ? 0 : log.LogLevel;
         // vlevel is kept as a digit character; '4' is shown as "All".
         vlevel.SelectedIndex = log.vlevel == '4' ? 0 : log.vlevel - '0';
+        // disable_ptr keeps the pages built with the last-look time while the text is set.
+        log.disable_ptr = true;
         loglpp.Text = log.loglpp.ToString();
+        log.disable_ptr = false;
         saveday.Text = log.saveday;
 
         if (BestFtp.reqlptr) BestFtp.reqlptr = false;
@@ -848,7 +851,7 @@ namespace SyncMaster
         logview.Enabled = false;
         if (delnum < 0)
             s = "Tip: Select a log entry in the view,\r\n     will delete entries before the selected item\r\n\r\n";
-        else m += log.curpage * log.loglpp + delnum;
+        else m = log.curpage * log.loglpp + delnum;
         n = (short) clearlevel.SelectedIndex;
         s += "Do you really want to remove " + lvls[n] + " log entries ";
         if (m >= 0)
@@ -927,7 +930,8 @@ namespace SyncMaster
 						log.logsr = new System.IO.StreamReader(log.logfs);
 						btndelete.Enabled = true;
 					}
-          log.LineNumber = 10000;
+          // A chosen source opens at its end; the constructor's own setting keeps the page.
+          if (!log.disable_ptr) log.LineNumber = 10000;
           log.getptrs ();
           log.getlog (logview);
           // Resets the search so the next one starts again in the new source.

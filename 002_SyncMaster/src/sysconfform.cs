@@ -160,21 +160,14 @@ public class sysconfform : System.Windows.Forms.Form
     {
       save.Visible = false;
       int x;
-      // Splits the current editor path at the last backslash. "C:\Tools\ed.exe" gives the folder
-      // "C:\Tools" and the file "ed.exe". This expects at least one backslash in the path.
-      x = BestFtp.editor.LastIndexOf("\\");
+      // Splits the current editor path after the last backslash. "C:\Tools\ed.exe" gives the
+      // folder "C:\Tools\" and the file "ed.exe"; a path without one is all file name.
+      x = BestFtp.editor.LastIndexOf("\\") + 1;
       ofdeditor.InitialDirectory = BestFtp.editor.Substring(0,x);
-      ofdeditor.FileName = BestFtp.editor.Substring(x + 1);
-      ofdeditor.ShowDialog();
-      if (ofdeditor.FileName != "")
-      {
-        // A name containing ':' is a full path. Otherwise it is joined to the starting folder, and
-        // the combo text is left as it was.
-        if (ofdeditor.FileName.Contains(":"))
-          BestFtp.editor = editor.Text = ofdeditor.FileName;
-        else
-          BestFtp.editor = ofdeditor.InitialDirectory + "\\" + ofdeditor.FileName;
-      }
+      ofdeditor.FileName = BestFtp.editor.Substring(x);
+      // The chosen file, with its full path, becomes the editor; Cancel keeps the old one.
+      if (ofdeditor.ShowDialog() == DialogResult.OK)
+        BestFtp.editor = editor.Text = ofdeditor.FileName;
       return;
     }
     private void pbtempdir_Click(object sender, EventArgs e)

@@ -8,6 +8,40 @@ namespace SyncMaster.Tests
 {
 	public class ConfigAndBugTests
 	{
+		// types a file name into the file dialog that opens while it runs, and opens it
+		class FilePicker : IDisposable
+		{
+			Timer timer = new Timer();
+
+			public FilePicker(string file)
+			{
+				timer.Interval = 100;
+				timer.Tick += (o, e) =>
+				{
+					foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+					{
+						Control[] all = All(f).ToArray();
+						Button open = all.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Open");
+						if (open == null)
+							continue;
+						all.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+						open.PerformClick();
+					}
+				};
+				timer.Start();
+			}
+
+			static System.Collections.Generic.IEnumerable<Control> All(Control c)
+			{
+				return c.Controls.Cast<Control>().SelectMany(x => new Control[] { x }.Concat(All(x)));
+			}
+
+			public void Dispose()
+			{
+				timer.Stop();
+			}
+		}
+
 		static void Key(Form f, string handler, char c)
 		{
 			f.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
@@ -96,8 +130,9 @@ namespace SyncMaster.Tests
 					"21", "", ".", "", ".", "30", "Binary", "0", "", "0", "0" }) + "\n");
 				TransferTests.Profile("p", "srv", "/tmp", ".", "D", "A", "R", "False", "", "");
 				File.WriteAllText(configs.scpath + "\\s", "user sync\n331 x\n");
-				string extra = TestHelper.NewDir("att") + "/extra.txt";
+				string extra = TestHelper.NewDir("att") + "/extra.txt", extra2 = Path.GetDirectoryName(extra) + "/extra2.txt";
 				File.WriteAllText(extra, "extra");
+				File.WriteAllText(extra2, "extra2");
 				TestHelper.Click(w, "mnubug_Click");
 				bugform f = BestFtp.ldbform;
 				TextBox from = TestHelper.Get<TextBox>(f, "from"), subject = TestHelper.Get<TextBox>(f, "subject");
@@ -113,7 +148,10 @@ namespace SyncMaster.Tests
 
 					subject.Text = "It broke";
 					TestHelper.Get<TextBox>(f, "mailview").Text = "What happened";
-					TestHelper.Get<TextBox>(f, "attach").Text = extra;
+					// two files picked with the attach button
+					foreach (string a in new string[] { extra, extra2 })
+						using (new FilePicker(a))
+							TestHelper.Click(f, "pbattach_Click");
 					TestHelper.Get<CheckBox>(f, "loginc").Checked = true;
 					TestHelper.Get<ComboBox>(f, "config").SelectedItem = "srv";
 					TestHelper.Get<ComboBox>(f, "profile").SelectedItem = "p";
@@ -123,7 +161,7 @@ namespace SyncMaster.Tests
 				}
 				TestHelper.WaitFor(() => smtpd.Text.Contains("What happened"), 10);
 				Assert.Contains("Subject: It broke on Version " + BestFtp.version, smtpd.Text);
-				foreach (string a in new string[] { "extra.txt", "log", "config.srv", "profile.p", "script.s" })
+				foreach (string a in new string[] { "extra.txt", "extra2.txt", "log", "config.srv", "profile.p", "script.s" })
 					Assert.Contains("name=" + a, smtpd.Text);
 				string[] sent = File.ReadAllLines(BestFtp.tempdir + "/bug0/config.srv");
 				Assert.Equal("127.0.0.1", sent[2]);

@@ -73,13 +73,19 @@ namespace SyncMaster.Tests
 			Assert.Null(BestFtp.lform);
 			Assert.True(File.Exists(configs.progpath + "\\log.ts"));
 
-			// entries written after the last look open first at the next start
+			// entries written after the last look open first at the next start, at their page
 			System.Threading.Thread.Sleep(1100);
 			BestFtp.log.WriteLog("3", "unseen");
+			Write(300, 150);
 			BestFtp again = TestHelper.StartMainWindow(home);
+			BestFtp.log.loglpp = 100;
+			BestFtp.log.savelog = true;
 			f = Open(again);
+			int page = Array.FindIndex(FileLines(), l => l.EndsWith("\tunseen")) / 100 + 1;
+			Assert.Equal(page.ToString(), f.curpage.Text);
 			Assert.Contains("unseen", Shown(f));
 			TestHelper.Click(f, "btnclose_Click");
+			BestFtp.log.savelog = false;
 		}
 
 		[Fact]
@@ -92,6 +98,8 @@ namespace SyncMaster.Tests
 			int mark = Array.FindIndex(FileLines(), l => l.Contains("MARK"));
 			// from the last page the search starts again at the top
 			Assert.Equal(mark, BestFtp.log.searchlog("MARK", 200));
+			// from page 2 the wrap pass finds a lower-case match before it
+			Assert.Equal(mark, BestFtp.log.searchlog("LINE 33", 100));
 			Assert.Equal("1", f.curpage.Text);
 			int firsterror = Array.FindIndex(FileLines(), l => l[0] == '1');
 			Assert.Equal(firsterror, BestFtp.log.searchlog("1", 0));
@@ -122,7 +130,33 @@ namespace SyncMaster.Tests
 			BestFtp.log.getptrs();
 			BestFtp.log.clearlog('0', 10);
 			Assert.Equal(before - 10, FileLines().Length);
+
+			// "All" before a row selected on page 2 drops the lines before that row
+			Write(120, 120);
+			BestFtp.log.loglpp = 100;
+			BestFtp.log.getptrs();
+			BestFtp.log.getlog(f.logview);
+			f.curpage.Text = "2";
+			string[] lines = FileLines();
+			f.logview.Items[5].Selected = true;
+			using (new TestHelper.BoxCloser("Yes"))
+				TestHelper.Get<ComboBox>(f, "clearlevel").SelectedIndex = 0;
+			Assert.Equal(lines.Skip(105).ToArray(), FileLines());
+			// the pages follow the new file
+			Assert.Equal(((lines.Length - 105 + 99) / 100).ToString(), f.lblcurpage.Text);
+			Assert.Equal(lines[105].Split('\t')[2], Shown(f)[0]);
 			TestHelper.Click(f, "btnclose_Click");
+		}
+
+		[Fact]
+		public void FirstLineFromAWorkerThreadIsLogged()
+		{
+			BestFtp w = TestHelper.StartMainWindow();
+			typeof(ActivityLog).GetField("ft", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(BestFtp.log, true);
+			System.Threading.Thread t = new System.Threading.Thread(() => BestFtp.log.LogInfo(2, "from a worker"));
+			t.Start();
+			t.Join();
+			Assert.Contains("from a worker", TestHelper.ReadLog());
 		}
 
 		[Fact]
