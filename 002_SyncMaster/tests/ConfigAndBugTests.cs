@@ -159,7 +159,7 @@ namespace SyncMaster.Tests
 					TestHelper.Click(f, "btnmail_Click");
 					Assert.Equal(3, boxes.Closed);
 				}
-				TestHelper.WaitFor(() => smtpd.Text.Contains("What happened"), 10);
+				TestHelper.WaitFor(() => smtpd.Text.Contains("What happened") && smtpd.Text.Contains("END MESSAGE"), 10);
 				Assert.Contains("Subject: It broke on Version " + BestFtp.version, smtpd.Text);
 				foreach (string a in new string[] { "extra.txt", "extra2.txt", "log", "config.srv", "profile.p", "script.s" })
 					Assert.Contains("name=" + a, smtpd.Text);

@@ -154,7 +154,7 @@ namespace SyncMaster.Tests
 			File.Copy("/bin/sleep", dir + "/SyncMaster");
 			Process.Start("chmod", "+x " + dir + "/SyncMaster").WaitForExit();
 			Process[] running = { Process.Start(dir + "/SyncMaster", "60"), Process.Start(dir + "/SyncMaster", "60") };
-			System.Threading.Thread.Sleep(300);
+			TestHelper.WaitFor(() => Process.GetProcessesByName("SyncMaster").Length >= 2, 10);
 			Process k = Process.Start("mono", tool);
 			Assert.True(k.WaitForExit(20000));
 			Assert.True(running.All(p => p.HasExited));

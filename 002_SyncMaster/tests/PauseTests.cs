@@ -31,7 +31,7 @@ namespace SyncMaster.Tests
 		[Fact]
 		public void TransferWindowPausesResumesAndAborts()
 		{
-			string from = Files(40), to = TestHelper.NewDir("to");
+			string from = Files(400), to = TestHelper.NewDir("to");
 			BestFtp w = TestHelper.StartMainWindow();
 			TransferTests.Profile("many", "", to, from, "L", "A", "R", "False", "", "");
 			transferform x = TransferTests.Run(w, "many");
@@ -40,9 +40,9 @@ namespace SyncMaster.Tests
 			TestHelper.Click(x, "btnstop_Click");
 			Pump(500);
 			int done = Directory.GetFiles(to).Length;
-			Assert.InRange(done, 0, 39);
+			Assert.InRange(done, 0, 399);
 			TransferTests.Transfer(x, "btnupload_Click");
-			Assert.Equal(40, Directory.GetFiles(to).Length);
+			Assert.Equal(400, Directory.GetFiles(to).Length);
 			TestHelper.Click(x, "btnclose_Click");
 
 			string again = TestHelper.NewDir("to");
@@ -55,7 +55,7 @@ namespace SyncMaster.Tests
 			Pump(300);
 			Assert.True(x.btnclose.Enabled);
 			Assert.False(x.btnupload.Enabled);
-			Assert.InRange(Directory.GetFiles(again).Length, 1, 39);
+			Assert.InRange(Directory.GetFiles(again).Length, 1, 399);
 			TestHelper.Click(x, "btnclose_Click");
 		}
 

@@ -105,7 +105,7 @@ namespace SyncMaster.Tests
 				Assert.Equal("Not connected !", w.bglblstatus.Text);
 				Assert.Equal("bgp starts at " + string.Format("{0:HH:mm} on {0:MM-dd}", BestFtp.bgti.now + BestFtp.bgti.curts), w.bgprofname.Text);
 				Assert.True(BestFtp.bgti.curts > new TimeSpan(27, 0, 0, 0));
-				TestHelper.WaitFor(() => smtpd.Text.Contains("Status:   \tSuccessful"), 10);
+				TestHelper.WaitFor(() => smtpd.Text.Contains("Status:   \tSuccessful") && smtpd.Text.Contains("END MESSAGE"), 10);
 				Assert.Contains("Subject: File Transfer Status", smtpd.Text);
 				Assert.Contains("name=bgp", smtpd.Text);
 
