@@ -743,7 +743,7 @@ namespace SyncMaster
           i = -1;
           i = log.searchlog (pat, cnum);
           if (cnum < 0) snum = i;
-          if (i >= 0) cnum = i;
+          cnum = i;
           if (cnum < 0) {
             System.Console.Beep();
             MessageBox.Show("No match found!", "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -941,15 +941,6 @@ namespace SyncMaster
 			mfiles.Clear();
 			tftp.clear();
 
-			//manage the last transfer time
-			string tsname = configs.tspath + @"\" + pname;
-			// Without a record, or with all files requested, the 1900 date lets every file pass
-			// the date filter in storerec.
-			if (!allfile && File.Exists(tsname))
-				lastupdate = new FileInfo(tsname).LastWriteTime;
-			else
-				lastupdate = new DateTime(1900, 1, 1);
-
 
 			// get the profile information
 			FileStream pro_fs = new FileStream(configs.profpath + @"\" + pname, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
@@ -988,6 +979,15 @@ namespace SyncMaster
 				allfile = true;
 			else
 				allfile = false;
+
+			//manage the last transfer time
+			string tsname = configs.tspath + @"\" + pname;
+			// Without a record, or with all files requested, the 1900 date lets every file pass
+			// the date filter in storerec.
+			if (!allfile && File.Exists(tsname))
+				lastupdate = new FileInfo(tsname).LastWriteTime;
+			else
+				lastupdate = new DateTime(1900, 1, 1);
 
 			try {
 				chkts = new TimeSpan(Convert.ToInt16(arrs[12]), 0, 0, 0);
@@ -2112,7 +2112,7 @@ namespace SyncMaster
 					{ // to update the file transfer view, we need to wait until refresh it
 						BestFtp.bform.Invoke(udbgprbevent, 0);
 					}
-					if (tftp.SessionId == 5 && compress)
+					if (tftp.SessionId == 5)
 					{
 						string parr;
 

@@ -103,7 +103,10 @@ namespace SyncMaster {
 					// After a compare, rows whose status starts with 'S' ("Same") are skipped and
 					// only the others are transferred, named as without a compare.
 					if (lst.SubItems[3].Text[0] == 'S') files.Add("");
-					else TransferInfo.bgstoreone(TransferInfo.tftp.cmdsocket, files, lst.Text);
+					else {
+						TransferInfo.tftp.total += Convert.ToInt64(lens[i]);
+						TransferInfo.bgstoreone(TransferInfo.tftp.cmdsocket, files, lst.Text);
+					}
 				}
 				else if (totalf == 0) {
 					DateTime dt = DateTime.Parse(lst.SubItems[2].Text);
@@ -119,7 +122,10 @@ namespace SyncMaster {
 					lens.Add(curlen);
 				}
 				// A later run keeps the dates and lengths already read.
-				else TransferInfo.bgstoreone(TransferInfo.tftp.cmdsocket, files, lst.Text);
+				else {
+					TransferInfo.tftp.total += Convert.ToInt64(lens[i]);
+					TransferInfo.bgstoreone(TransferInfo.tftp.cmdsocket, files, lst.Text);
+				}
 			}
 			else {
 				files.Add("");
@@ -648,6 +654,7 @@ namespace SyncMaster {
 	private void btncompare_Click(object sender, EventArgs e) {
 		TransferInfo.compare = true;
 		compared   = false;
+		TransferInfo.tftp.total = 0;
 		procxfer();			// get selected items from view to procsslist
 		fgtransfer = new Thread(dofgxfer);
 		fgtransfer.Start();

@@ -106,8 +106,15 @@ namespace SyncMaster.Tests
 			using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
 			{
 				Assert.Equal(-1, BestFtp.log.searchlog("NOWHERE", 0));
+				// the window's second Go for a word found nowhere says so and stays on the page
+				TextBox spattern = new TextBox { Text = "nosuchword" };
+				f.GetType().GetField("spattern", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, spattern);
+				TestHelper.Click(f, "btnsearch_Click");
+				TestHelper.Click(f, "btnsearch_Click");
+				Assert.Equal(1, boxes.Closed);
+				Assert.Equal("1", f.curpage.Text);
 				// the window's search by level letter marks the matches on the page
-				f.GetType().GetField("spattern", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, new TextBox { Text = "e" });
+				spattern.Text = "e";
 				TestHelper.Click(f, "btnsearch_Click");
 				Assert.Equal(Color.Gold, f.logview.Items.Cast<ListViewItem>().First(i => i.SubItems[2].Text == "line 7").BackColor);
 				TestHelper.Click(f, "btnsearch_Click");

@@ -211,6 +211,8 @@ namespace SyncMaster.Tests
 		{
 			string from = TestHelper.NewDir("from"), to = TestHelper.NewDir("to"), to2 = TestHelper.NewDir("to");
 			File.WriteAllText(from + "/e.txt", "e");
+			Directory.CreateDirectory(from + "/sub");
+			File.WriteAllText(from + "/sub/s.txt", "s");
 			BestFtp w = TestHelper.StartMainWindow();
 			BestFtp.allowext = true;
 			w.setextwatch();
@@ -227,6 +229,8 @@ namespace SyncMaster.Tests
 			Assert.False(RunDue());
 			Assert.Equal("e", File.ReadAllText(to + "/e.txt"));
 			Assert.Equal("e", File.ReadAllText(to2 + "/e.txt"));
+			// the background copy makes the sub-folder
+			Assert.Equal("s", File.ReadAllText(to2 + "/sub/s.txt"));
 			Assert.Empty(BestFtp.scheds);
 			Assert.Null(BestFtp.bgti.curpname);
 			w.extwatch.EnableRaisingEvents = false;

@@ -28,6 +28,12 @@ namespace SyncMaster.Tests
 			foreach (string[] l in new string[][] { new string[] { "rpdirs", "rdir" }, new string[] { "rmdirs", "rdir\\old" },
 				new string[] { "pdirs", "ddir" }, new string[] { "mdirs", "ddir\\tmp" }, new string[] { "pfiles", "a.txt" }, new string[] { "mfiles", "b.txt" } })
 				Assert.Equal(new object[] { l[1] }, ((ArrayList)typeof(traninfo).GetField(l[0], BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ti)).ToArray());
+			// a changed-only profile read after an all-files one takes the date of its own record
+			TransferTests.Profile("c", "", "/l", "./r", "U", "C", "R", "False", "", "");
+			File.WriteAllText(configs.tspath + "\\c", "");
+			File.SetLastWriteTime(configs.tspath + "\\c", new DateTime(2026, 1, 2));
+			typeof(traninfo).GetMethod("getprof", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ti, new object[] { "c", ti.tftp });
+			Assert.Equal(new DateTime(2026, 1, 2), ti.lastupdate);
 		}
 
 		[Fact]

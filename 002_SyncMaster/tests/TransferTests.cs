@@ -198,8 +198,11 @@ namespace SyncMaster.Tests
 				Profile("upc", "srv", local, "./up", "U", "A", "R", "False", "", "");
 				transferform x = Run(w, "upc");
 				Transfer(x, "btncompare_Click");
+				Assert.Equal("2 bytes", x.lblsize.Text);
 				Transfer(x, "btnupload_Click");
 				Assert.Equal("s1", File.ReadAllText(root + "/up/sub/s1.txt"));
+				Assert.Equal("2 bytes", x.lblsize.Text);
+				Assert.StartsWith("Total 2 bytes", File.ReadAllLines(configs.tspath + "\\tmp").Last());
 				TestHelper.Click(x, "btnclose_Click");
 			}
 		}
