@@ -99,15 +99,9 @@ namespace SyncMaster {
 			if (nselected == 0 || lst.Selected) {
 				int pos;
 				long curlen = 0;
-				if (compared) {
-					// After a compare, rows whose status starts with 'S' ("Same") are skipped and
-					// only the others are transferred, named as without a compare.
-					if (lst.SubItems[3].Text[0] == 'S') files.Add("");
-					else {
-						TransferInfo.tftp.total += Convert.ToInt64(lens[i]);
-						TransferInfo.bgstoreone(TransferInfo.tftp.cmdsocket, files, lst.Text);
-					}
-				}
+				// After a compare, rows whose status starts with 'S' ("Same") are skipped and
+				// only the others are transferred, named as without a compare.
+				if (compared && lst.SubItems[3].Text[0] == 'S') files.Add("");
 				else if (totalf == 0) {
 					DateTime dt = DateTime.Parse(lst.SubItems[2].Text);
 					string tmp = lst.SubItems[1].Text;
@@ -121,7 +115,8 @@ namespace SyncMaster {
 					dts.Add(dt);
 					lens.Add(curlen);
 				}
-				// A later run keeps the dates and lengths already read.
+				// A later run, the transfer after a compare included, keeps the dates and lengths
+				// already read.
 				else {
 					TransferInfo.tftp.total += Convert.ToInt64(lens[i]);
 					TransferInfo.bgstoreone(TransferInfo.tftp.cmdsocket, files, lst.Text);
