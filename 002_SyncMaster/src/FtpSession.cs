@@ -376,6 +376,7 @@ namespace SyncMaster
 
             if (curftp.cmdsocket == null)
                 return (false);
+            setbinarymode(curftp);
 
             dsocket = createdsocket(curftp);
             if (dsocket == null || !dsocket.Connected)
@@ -556,11 +557,8 @@ namespace SyncMaster
             if (dtsocket == null)
                 return (false);
 
-            if (resume)
-            {
-                if (!setbinarymode(curftp) || (offset = getfilesize(curftp, filename)) < 0)
-                    offset = 0;
-            }
+            if (!setbinarymode(curftp) || (resume && (offset = getfilesize(curftp, filename)) < 0))
+                offset = 0;
 
             if(offset > 0)
             {

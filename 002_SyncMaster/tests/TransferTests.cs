@@ -190,7 +190,8 @@ namespace SyncMaster.Tests
 			string root = TestHelper.NewDir("ftproot"), local = TestHelper.NewDir("local");
 			Directory.CreateDirectory(root + "/up");
 			Directory.CreateDirectory(local + "/sub");
-			File.WriteAllText(local + "/sub/s1.txt", "s1");
+			// a binary config sends and fetches CR and LF bytes as they are
+			File.WriteAllText(local + "/sub/s1.txt", "s1\r\n\n");
 			using (FtpServer ftpd = new FtpServer(root))
 			{
 				BestFtp w = TestHelper.StartMainWindow();
@@ -198,11 +199,15 @@ namespace SyncMaster.Tests
 				Profile("upc", "srv", local, "./up", "U", "A", "R", "False", "", "");
 				transferform x = Run(w, "upc");
 				Transfer(x, "btncompare_Click");
-				Assert.Equal("2 bytes", x.lblsize.Text);
+				Assert.Equal("5 bytes", x.lblsize.Text);
 				Transfer(x, "btnupload_Click");
-				Assert.Equal("s1", File.ReadAllText(root + "/up/sub/s1.txt"));
-				Assert.Equal("2 bytes", x.lblsize.Text);
-				Assert.StartsWith("Total 2 bytes", File.ReadAllLines(configs.tspath + "\\tmp").Last());
+				Assert.Equal("s1\r\n\n", File.ReadAllText(root + "/up/sub/s1.txt"));
+				Assert.Equal("5 bytes", x.lblsize.Text);
+				Assert.StartsWith("Total 5 bytes", File.ReadAllLines(configs.tspath + "\\tmp").Last());
+				TestHelper.Click(x, "btnclose_Click");
+				x = Run(w, "upc");
+				Transfer(x, "btncompare_Click");
+				Assert.Equal("Same", x.UploadView.Items[0].SubItems[3].Text);
 				TestHelper.Click(x, "btnclose_Click");
 			}
 		}
