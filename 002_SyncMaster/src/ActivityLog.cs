@@ -121,7 +121,7 @@ public class ActivityLog
                 line = logsr.ReadLine().ToUpper(); lidx++;
                 // A one-character pattern only matches the first character, which is the level
                 // digit.
-                if ((ptrn_len == 1 && line[0] == pat[0])|| (ptrn_len > 1 && line.Contains(pat)))
+                if ((ptrn_len == 1 && line != "" && line[0] == pat[0])|| (ptrn_len > 1 && line.Contains(pat)))
                 {
                     curpage = lidx/loglpp;
                     udcurpage(curpage + 1);
@@ -135,7 +135,7 @@ public class ActivityLog
             while(!logsr.EndOfStream)
             {
                 line = logsr.ReadLine().ToUpper(); lidx++;
-                if ((ptrn_len == 1 && line[0] == pat[0])|| (ptrn_len > 1 && line.Contains(pat)))
+                if ((ptrn_len == 1 && line != "" && line[0] == pat[0])|| (ptrn_len > 1 && line.Contains(pat)))
                 {
                     curpage = lidx/loglpp;
                     udcurpage(curpage + 1);
@@ -193,6 +193,7 @@ public class ActivityLog
             else lw.WriteLine(line);
         }
         logfs.Close();
+        logsw.Close();
 
         lw.Flush();
         lfs.Close();
@@ -206,10 +207,12 @@ public class ActivityLog
 
     private void openlog()
     {
-
+        // The streams of an earlier open are closed first.
+        if (logsw != null) { logsw.Close(); curlogfs.Close(); }
         curlogfs = logfs = File.Open(logfile, FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, FileShare.ReadWrite);
         curlogsr = logsr = new StreamReader(logfs);
-        logsw = new StreamWriter(logfs); logsw.BaseStream.Seek(0, SeekOrigin.End);
+        // The writer has a stream of its own, so it always appends, wherever the reader is.
+        logsw = new StreamWriter(File.Open(logfile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
     }
 
     private void gotopos(StreamWriter sw, char lvl, int num)
@@ -397,9 +400,11 @@ public class ActivityLog
             if (curpage >= logptrs.Count)
             {
                 logsr.DiscardBufferedData();
-                logsr.BaseStream.Seek((long)logptrs[logptrs.Count-1], SeekOrigin.Begin);
+                // Counting goes on from the start of the last known page, at its first line.
+                this.lptr = (long)logptrs[logptrs.Count-1];
+                logsr.BaseStream.Seek(this.lptr, SeekOrigin.Begin);
                 curpage = logptrs.Count;
-                getnpage(false, lv.Items.Count); 
+                getnpage(false, 1); 
                 if (BestFtp.lform == null) 
                 { 
                     filelock = false; 
@@ -601,9 +606,12 @@ public class ActivityLog
 
     public void WriteLog(string level, string msg)
     {
-        if (filelock) return;
-
-        filelock = true;
+        // Testing and setting the flag is one step, so two threads cannot both pass.
+        lock (this)
+        {
+            if (filelock) return;
+            filelock = true;
+        }
 
         // The first call from another thread is written right away through bglog; after that,
         // every call writes directly.

@@ -75,7 +75,7 @@ namespace SyncMaster
             this.ftpcommand.Size = new System.Drawing.Size(248, 20);
             this.ftpcommand.TabIndex = 0;
             this.ftpcommand.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.ftpcommand_KeyPress);
-            this.ftpcommand.TextChanged += new System.EventHandler(this.scname_TextChanged);
+            this.ftpcommand.TextChanged += new System.EventHandler(this.ftpcommand_TextChanged);
             // 
             // label1
             // 
@@ -143,6 +143,7 @@ namespace SyncMaster
             this.scname.Size = new System.Drawing.Size(118, 20);
             this.scname.TabIndex = 37;
             this.scname.SelectedIndexChanged += new System.EventHandler(this.scname_SelectedIndexChanged);
+            this.scname.TextChanged += new System.EventHandler(this.scname_TextChanged);
             // 
             // btnclear
             // 
@@ -270,11 +271,10 @@ namespace SyncMaster
             if (e.KeyChar != '\r') return;
             bool flag = false;
             ListViewItem li;
-            // The whole line is lowercased, arguments included, so every branch below sees
-            // lowercase text. Runs of spaces then collapse to one and leading spaces drop: "  OPEN
-            // Host" becomes "open host". A single trailing space survives, so Split yields an
-            // extra empty element.
-            string line = ftpcommand.Text.ToLower();
+            // Only the command word is lowercased below; the arguments keep their case. Runs of
+            // spaces collapse to one and leading spaces drop: "  OPEN  Host" becomes "OPEN Host". A
+            // single trailing space survives, so Split yields an extra empty element.
+            string line = ftpcommand.Text;
             if (line == "") return;
             string fcmd = "";
             for (int i = 0; i < line.Length; i++)
@@ -287,6 +287,7 @@ namespace SyncMaster
                 else fcmd += line[i];
             }
             string[] arrayc = fcmd.Split(' ');
+            arrayc[0] = arrayc[0].ToLower();
             bool error = false;
             switch (arrayc[0])
             {
@@ -330,7 +331,7 @@ namespace SyncMaster
                     // reads the greeting the same way.
                     li.SubItems.Add(ftpftp.getrmsg(ftpftp.cmdsocket));
                     li.BackColor = Color.AliceBlue;
-                    if (!ftpcommand.Items.Contains(arrayc[0]))
+                    if (!ftpcommand.Items.Contains(fcmd))
                         ftpcommand.Items.Add(fcmd);
                     ftpcommand.Text = "";
                     break;
@@ -338,6 +339,7 @@ namespace SyncMaster
                     // The flag routes the password through the encrypting path in the default
                     // branch.
                     flag = true;
+                    if (arrayc.Count() < 2) error = true;
                     goto default;
                 case "port":
                     if (arrayc.Count() < 2) error = true;
@@ -359,7 +361,7 @@ namespace SyncMaster
                     if (error) goto default;
                     li = ftpview.Items.Add("");
                     li.SubItems.Add(fcmd);
-                    if (!ftpcommand.Items.Contains(arrayc[0]))
+                    if (!ftpcommand.Items.Contains(fcmd))
                         ftpcommand.Items.Add(fcmd);
                     ftpcommand.Text = "";
                     break;
@@ -384,7 +386,7 @@ namespace SyncMaster
                     li = ftpview.Items.Add("Response:");
                     li.SubItems.Add(ftpftp.ftpmsg);
                     li.BackColor = Color.AliceBlue;
-                    if (!ftpcommand.Items.Contains(arrayc[0]))
+                    if (!ftpcommand.Items.Contains(fcmd))
                         ftpcommand.Items.Add(fcmd);
                     ftpcommand.Text = "";
                     break;

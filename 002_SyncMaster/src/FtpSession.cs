@@ -88,7 +88,10 @@ namespace SyncMaster
             string port = sic.getport();
 
             if (curftp.cmdsocket != null)
+            {
                 sendquit(curftp);
+                curftp.cmdsocket.Close();
+            }
 
             if (sic.getaddr() == "")
                 return (null);
@@ -178,7 +181,8 @@ namespace SyncMaster
                 curftp.ftptimer.Initialize(curftp, timeout);
             }
 
-            if (organized.Count() == 3)
+            // Anything that is not a dotted address is looked up as a host name.
+            if (!IPAddress.TryParse(ftpaddr, out hipaddr))
             {
                 try
                 {
@@ -241,7 +245,7 @@ namespace SyncMaster
                     else
                     {
                         if (idx == -1) xform.lblstatus.Text = val;
-                        if (idx == -3)
+                        else if (idx == -3)
                         { BestFtp.bform.lblbgprog.Text = val; }
                         else if (idx == -2)
                             BestFtp.bform.refresh_lcdir();
@@ -325,6 +329,7 @@ namespace SyncMaster
 
             if (rcode != 125 && code != 150)
             {
+                dsocket.Close();
                 curftp.ftptimer.Stop();
                 return ("");
             }
@@ -468,6 +473,7 @@ namespace SyncMaster
             if (rcode != 125 && 
                 rcode != 150)    //125 : 150
             {
+                dsocket.Close();
                 Fs.Close();
                 return (false);
             }
@@ -513,8 +519,8 @@ namespace SyncMaster
             if (dsocket.Connected )
             {
                 dsocket.Shutdown(SocketShutdown.Both);
-                dsocket.Close();
             }
+            dsocket.Close();
             Fs.Close();
 
             if ((rcode = getresponse(curftp.cmdsocket)) != 226 && rcode != 250)  //226:250
@@ -570,7 +576,10 @@ namespace SyncMaster
             int code;
             if ((code = sendcmd(curftp, "STOR " + filename)) != 125 && 
                 code != 150)   //125, 150
+            {
+                dtsocket.Close();
                 return (false);
+            }
                       
             if (lcfile == "")
                 lcfile = lcname + '\\' + filename.Replace('/', '\\');
@@ -581,6 +590,7 @@ namespace SyncMaster
             }
             catch
             {
+                dtsocket.Close();
                 return (false);
             }
             if (offset > 0) Fs.Seek((long)offset, SeekOrigin.Begin);
@@ -627,6 +637,7 @@ namespace SyncMaster
             }
             Fs.Close();
             if (dtsocket.Connected) dtsocket.Disconnect(false);
+            dtsocket.Close();
 
             if ((code = getresponse(curftp.cmdsocket)) != 226 && code != 250)
             {
@@ -810,7 +821,7 @@ namespace SyncMaster
             sendquit(curftp);
         }
 
-        private int getfilesize(FtpSession curftp, string filename)
+        private long getfilesize(FtpSession curftp, string filename)
         {
             if (!curftp.logined && recover_sock(curftp) == null)
                 return (0);
@@ -822,7 +833,7 @@ namespace SyncMaster
                 filename = filename.Substring(1);
 
             if (sendcmd(curftp, "SIZE " + filename) != 213) return (-1);
-            return (int.Parse(responseMessage.Substring(4)));
+            return (long.Parse(responseMessage.Substring(4)));
         }
 
         private Socket createdsocket(FtpSession curftp)
@@ -915,7 +926,7 @@ namespace SyncMaster
                 if (cmdstream != null)
                 {
                     ASCIIEncoding encoding = new ASCIIEncoding();
-                    cmdbytes = encoding.GetBytes(command);
+                    cmdbytes = encoding.GetBytes(command + "\r\n");
                     cmdstream.Write(cmdbytes, 0, cmdbytes.Length);
                 }
                 else
@@ -927,7 +938,7 @@ namespace SyncMaster
                 curftp.ftptimer.Stop();
                 return (-1);
             }
-            sentMessage = cmdbytes.ToString();
+            sentMessage = command;
             if (!protect)
                 BestFtp.log.LogDebug((int)SessionId, " command: [" + curftp.SessionId + "] " + command);
             else

@@ -31,6 +31,7 @@ namespace SyncMaster
 		private string crmdir;
 		private bool pause=false;
 		private int pausepos=0;
+		private char ola1=' ';			// the action a compare stands in for
 		private bool compare=false;
 		private bool compared=false;
 		public long total=0;
@@ -477,6 +478,16 @@ namespace SyncMaster
                 // get each item of the list
 				item=groupview.Items[i];
 
+				// Every row's date and length, selected or not, so dts[i] and lens[i] match row i
+				if (n1 <= 0)
+				{
+					dts.Add(System.DateTime.Parse(item.SubItems[2].Text));
+				
+					vvs=item.SubItems[1].Text;
+					while ((ihm4=vvs.IndexOf(',')) > 0) vvs=vvs.Remove(ihm4,1);
+					lens.Add(System.Convert.ToInt64(vvs));
+				}
+
                 // if no item before or in the select list
 				if (sidx == 0 || item.Selected)
 				{
@@ -493,15 +504,6 @@ namespace SyncMaster
 						while ((ihm4=vvs.IndexOf(',')) > 0) vvs=vvs.Remove(ihm4,1);
 
 						files.Add(item.Text);
-                        // get the file name list of all the filenames
-						if (n1 <= 0)
-						{
-							dts.Add(System.DateTime.Parse(item.SubItems[2].Text));
-						
-							vvs=item.SubItems[1].Text;
-							while ((ihm4=vvs.IndexOf(',')) > 0) vvs=vvs.Remove(ihm4,1);
-							lens.Add(System.Convert.ToInt64(vvs));
-						}
 					}
 				}
 				else
@@ -563,7 +565,6 @@ namespace SyncMaster
 			double elapse;
 			string fname;
 			int i;
-			char ola1=' ';
 
 			// Start
 			if (pause)
@@ -576,7 +577,9 @@ namespace SyncMaster
 			{
 				// Compare temporarily switches action to 'c' and saves the real action in ola1. It
 				// is restored after the loop only if not paused, so a paused compare resumes still
-				// as 'c'.
+				// as 'c' and is restored when the resumed run ends.
+				ola1=' ';
+				totalsent=0;
 				if (compare && (action == 'u' || action == 'd'))
 				{
 					ola1=action;
@@ -679,6 +682,7 @@ namespace SyncMaster
 							}
 							catch
 							{
+								gform.Invoke(statusevent, -3, ldir + " cannot be deleted !");
 							}
 						}
 					}

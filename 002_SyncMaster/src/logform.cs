@@ -788,6 +788,8 @@ namespace SyncMaster
               subline.BackColor = Color.White;
           }
           else {
+            // Marks of an earlier search on the same page are cleared as the page is scanned.
+            subline.BackColor = Color.White;
             for (j = 1; j < cnum; j++) {
               if ((k = subline.SubItems [j].Text.ToUpper ().IndexOf (pat)) >= 0) {
                 found idx;
@@ -799,6 +801,8 @@ namespace SyncMaster
                 subline.UseItemStyleForSubItems = false;
                 subline.SubItems [j].BackColor = Color.Yellow;
               }
+              else
+                subline.SubItems [j].BackColor = Color.White;
             }
           }
         }
@@ -907,7 +911,9 @@ namespace SyncMaster
                 log.logfs.Close ();
               System.IO.File.Delete (configs.logpath + '\\' + logsrc.Text);
               logsrc.Items.Remove (logsrc.Text);
-            } catch { }
+            } catch (System.Exception ex) {
+              MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
             logsrc.Text = "Current log";
           }
       }

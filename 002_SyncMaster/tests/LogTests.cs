@@ -51,10 +51,25 @@ namespace SyncMaster.Tests
 			TestHelper.Click(f, "vend_Click");
 			Assert.Equal(pages.ToString(), f.curpage.Text);
 			Assert.Equal(lines.Skip(100 * (pages - 1)).Select(l => l.Split('\t')[2]).ToArray(), Shown(f));
+			// lines written since count on from the last page's start
+			for (int i = 0; i < 150; i++)
+				BestFtp.log.WriteLog("3", "more " + i);
+			lines = FileLines();
+			pages = (lines.Length + 99) / 100;
+			TestHelper.Click(f, "vend_Click");
+			Assert.Equal(pages.ToString(), f.lblcurpage.Text);
+			Assert.Equal(lines.Skip(100 * (pages - 1)).Select(l => l.Split('\t')[2]).ToArray(), Shown(f));
 			TestHelper.Click(f, "vback_Click");
 			Assert.Equal((pages - 1).ToString(), f.curpage.Text);
 			TestHelper.Click(f, "vfirst_Click");
 			Assert.Equal("1", f.curpage.Text);
+			// a line written while the reader stands on page 1 is appended
+			BestFtp.log.viewcurrent = false;
+			BestFtp.log.getlog(f.logview);
+			BestFtp.log.WriteLog("3", "appended");
+			BestFtp.log.viewcurrent = true;
+			Assert.Equal(lines.Concat(new string[] { "appended" }).ToArray(), FileLines().Select(l => l.EndsWith("\tappended") ? "appended" : l).ToArray());
+			lines = FileLines();
 			f.setcurpage.Text = "2";
 			TestHelper.Click(f, "setpage_Click");
 			Assert.Equal("2", f.curpage.Text);
@@ -119,6 +134,12 @@ namespace SyncMaster.Tests
 				Assert.Equal(Color.Gold, f.logview.Items.Cast<ListViewItem>().First(i => i.SubItems[2].Text == "line 7").BackColor);
 				TestHelper.Click(f, "btnsearch_Click");
 				Assert.Equal(Color.Gold, f.logview.Items.Cast<ListViewItem>().First(i => i.SubItems[2].Text == "line 57").BackColor);
+				// a new text search on the same page clears the marks of the one before
+				spattern.Text = "line 8";
+				TestHelper.Click(f, "btnsearch_Click");
+				spattern.Text = "line 9";
+				TestHelper.Click(f, "btnsearch_Click");
+				Assert.Equal(Color.White, f.logview.Items.Cast<ListViewItem>().First(i => i.SubItems[2].Text == "line 8").SubItems[2].BackColor);
 			}
 			TestHelper.Click(f, "btnclose_Click");
 		}

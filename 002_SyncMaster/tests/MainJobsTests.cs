@@ -191,13 +191,33 @@ namespace SyncMaster.Tests
 			Assert.Equal("two", File.ReadAllText(left + "/two.txt"));
 			File.WriteAllText(right + "/two.txt", "not two");
 			Assert.Equal(new string[] { "two.txt:Different" }, Group(w, w.lcview, "btncompare_Click", "two.txt"));
+
+			// with only the second row of the list selected, that row is copied
+			Directory.CreateDirectory(left + "/e");
+			File.WriteAllText(left + "/e/a.txt", "a");
+			File.WriteAllText(left + "/e/b.txt", "b");
+			w.refresh_lcdir();
+			w.lcview.SelectedItems.Clear();
+			w.lcview.Items.Cast<ListViewItem>().First(i => i.Text == "e").Selected = true;
+			TestHelper.Click(w, "btnup_Click");
+			groupform g = BestFtp.gform;
+			TestHelper.WaitFor(() => TestHelper.Get<Label>(g, "btnok").Enabled, 30);
+			string first = g.groupview.Items[0].Text, second = g.groupview.Items[1].Text;
+			g.groupview.Items[1].Selected = true;
+			TestHelper.Click(g, "btnok_Click");
+			TestHelper.WaitFor(() => TestHelper.Get<Label>(g, "btnclose").Enabled, 30);
+			Assert.True(File.Exists(right + "/" + second.Replace('\\', '/')));
+			Assert.False(File.Exists(right + "/" + first.Replace('\\', '/')));
+			TestHelper.Click(g, "btnclose_Click");
 			BestFtp.protocol = 'F';
 		}
 
 		[Fact]
 		public void RawCommandsSaveAndReplayAScript()
 		{
-			using (FtpServer ftpd = new FtpServer(TestHelper.NewDir("ftproot")))
+			string root = TestHelper.NewDir("ftproot");
+			Directory.CreateDirectory(root + "/Up");
+			using (FtpServer ftpd = new FtpServer(root))
 			{
 				BestFtp w = TestHelper.StartMainWindow();
 				TestHelper.Click(w, "mnuftp_Click");
@@ -206,15 +226,17 @@ namespace SyncMaster.Tests
 				ListView view = TestHelper.Get<ListView>(f, "ftpview");
 				using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
 				{
-					// a bad port is refused with a message and not kept
-					foreach (string c in new string[] { "port abc", "port " + ftpd.Port, "open 127.0.0.1", "user sync", "pass secret", "PWD" })
+					// a bad port and a pass with no password are refused with a message and not kept; a host name is looked up
+					foreach (string c in new string[] { "port abc", "port " + ftpd.Port, "open localhost", "user sync", "pass secret", "PWD", "CWD Up", "PWD", "pass" })
 					{
 						cmd.Text = c;
 						f.GetType().GetMethod("ftpcommand_KeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 							.Invoke(f, new object[] { f, new KeyPressEventArgs('\r') });
 					}
-					Assert.Equal(1, boxes.Closed);
+					Assert.Equal(2, boxes.Closed);
 				}
+				// arguments keep their case, and a command given twice is kept once
+				Assert.Equal(1, cmd.Items.Cast<string>().Count(c => c == "PWD"));
 				string[] rows = view.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
 				// Ctrl+A selects every row
 				f.GetType().GetMethod("ftpview_KeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
@@ -223,6 +245,7 @@ namespace SyncMaster.Tests
 				Assert.Contains("pass " + w.encrypt("secret"), rows);
 				Assert.StartsWith("230", rows[6]);
 				Assert.StartsWith("257", rows[8]);
+				Assert.StartsWith("250", rows[10]);
 
 				ComboBox scname = TestHelper.Get<ComboBox>(f, "scname");
 				scname.Text = "login";

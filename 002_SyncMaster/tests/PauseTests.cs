@@ -81,6 +81,19 @@ namespace SyncMaster.Tests
 			Assert.True(ok.Enabled);
 			TestHelper.Click(g, "btnok_Click");
 			TestHelper.WaitFor(() => close.Enabled && Directory.GetFiles(to + "/" + Path.GetFileName(from)).Length == 40, 30);
+
+			// a compare paused and resumed with its own button gives the upload back, counted once
+			Func<char> action = () => (char)typeof(groupform).GetField("action", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			TestHelper.Click(g, "btncompare_Click");
+			while (action() != 'c')
+				System.Threading.Thread.Sleep(1);
+			TestHelper.Click(g, "btnpause_Click");
+			Pump(500);
+			Assert.True(TestHelper.Get<Label>(g, "btncompare").Enabled);
+			TestHelper.Click(g, "btncompare_Click");
+			TestHelper.WaitFor(() => close.Enabled && ok.Enabled, 30);
+			Assert.Equal('u', action());
+			Assert.Equal(g.total, g.totalsent);
 			TestHelper.Click(g, "btnclose_Click");
 			BestFtp.protocol = 'F';
 		}
