@@ -21,6 +21,8 @@ namespace SyncMaster
 			curftp = thisftp;
 			thistimer = curftp.ftptimer.timer = new System.Timers.Timer();
 			thistimer.Enabled = false;
+			// One elapse a start(), so a timeout aborts the session once.
+			thistimer.AutoReset = false;
 			// Zero or negative ticks fall back to 6000 ms.
 			ftptmo = (ticks <= 0) ? 6000 : ticks;
 			thistimer.Elapsed += new System.Timers.ElapsedEventHandler(this.OnTimedEvent);
@@ -57,8 +59,8 @@ namespace SyncMaster
 				}
 				else
 				{
-					curftp.cmdsocket.Shutdown(SocketShutdown.Both);
-					curftp.cmdsocket.Disconnect(false);
+					// Closing also ends a connect that is still blocked.
+					curftp.cmdsocket.Close();
 					BestFtp.log.LogError(2 ,"timeout: disconnect cmdsocket, fid=" + curftp.SessionId);
 				}
 			} 
@@ -80,8 +82,7 @@ namespace SyncMaster
 				BestFtp.bgti.schedinit();
 			}
 
-			// Elapsed fires on a pool thread and the timer auto-resets; disabling stops repeated
-			// aborts.
+			// Elapsed fires on a pool thread; the timer is left disabled until the next start().
 			curftp.ftptimer.timer.Enabled = false;
 		}
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace SyncMaster.Tests
@@ -27,6 +28,27 @@ namespace SyncMaster.Tests
 			string[] dos = f.parse("03-05-26  02:07PM                 1234 report.txt\r");
 			Assert.Equal(new string[] { "report.txt", "1234", "2026-03-05 14:07", "<FILE>" }, new string[] { dos[0], dos[1], dos[2], dos[3] });
 			Assert.Equal("<DIR>", f.parse("03-05-26  02:07PM       <DIR>          pub\r")[3]);
+		}
+
+		[Fact]
+		public void ATimeoutAbortsTheSessionOnceWhileItsMessageIsOpen()
+		{
+			TestHelper.StartMainWindow();
+			System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			l.Start();
+			FtpSession s = new FtpSession { SessionId = 1 };
+			s.cmdsocket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+			s.cmdsocket.Connect(l.LocalEndpoint);
+			s.ftptimer = new tcptimer();
+			s.ftptimer.Initialize(s, 200);
+			s.ftptimer.start();
+			System.Threading.Thread.Sleep(1200);
+			int open = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Count(f => f.GetType().Name.Contains("MessageBox"));
+			using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
+				TestHelper.WaitFor(() => boxes.Closed >= open, 10);
+			Assert.True(s.timeout);
+			Assert.Equal(1, open);
+			l.Stop();
 		}
 
 		[Fact]
