@@ -278,7 +278,7 @@ namespace SyncMaster
 							// The date is rebuilt from the base date with the configured time of
 							// day, so the drift of the last run's write time does not carry into
 							// the next start.
-							dt = DateTime.Parse(dt.Month + "/" + dt.Day + "/" + dt.Year + " " + tt.Hour + ":" + tt.Minute + ":" + tt.Second);
+							dt = new DateTime(dt.Year, dt.Month, dt.Day, tt.Hour, tt.Minute, tt.Second);
 							dt = dt.AddDays(Convert.ToDouble(freq));
 						}
 					} else {
@@ -290,6 +290,7 @@ namespace SyncMaster
 
 				} catch {
 					BestFtp.log.LogError(2, "Invalid schedule entry - " + line);
+					continue;
 				}
 				// A start still ahead runs at that start; the frequency counts from the last run.
 				if (tt >= now)
@@ -1573,7 +1574,10 @@ namespace SyncMaster
 			} catch {
 				if (tftp.SessionId != 5)
 					MessageBox.Show("Please close transfer list form now, or the transfer record will be lost !", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-				File.Move(tspath, sdate);
+				try {
+					File.Move(tspath, sdate);
+				} catch {
+				}
 			}
 
 			try {
@@ -2335,7 +2339,7 @@ namespace SyncMaster
 			if (!ret)
 			{ // delete the file, it is erroroneous
 				try {
-					File.Delete(oripath);
+					zf.Delete();
 				} catch
 				{
 				}
@@ -2346,10 +2350,11 @@ namespace SyncMaster
 		// send mail status
 		public string sendstatus(string mmsg)
 		{
+			MailMessage m = null;
 			try {
 				// The status is sent from and to the same address. The transfer record is attached
 				// only when inclist is set and the run had no error.
-				MailMessage m = new System.Net.Mail.MailMessage(
+				m = new System.Net.Mail.MailMessage(
 					new MailAddress(mailto),
 					new MailAddress(mailto));
 
@@ -2376,6 +2381,9 @@ namespace SyncMaster
 			} catch (Exception e)
 			{
 				return e.Message;
+			} finally {
+				// The attachments are disposed on their own too, so the record is let go on Mono.
+				if (m != null) { m.Attachments.Dispose(); m.Dispose(); }
 			}
 		}
 
@@ -2385,11 +2393,13 @@ namespace SyncMaster
 			string[] dnames = Directory.GetDirectories(dname);
 
 			string subdname;
+			FileStream fs = null;
 
 			for (int d = 0; d < dnames.Length; d++)
 			{
 				subdname = dnames[d];
-				compressdir(subdname, plen, zs);
+				if (!compressdir(subdname, plen, zs))
+					return false;
 			}
 
 			try {
@@ -2399,7 +2409,6 @@ namespace SyncMaster
 				string entname;
 
 				byte[] buffer;
-				FileStream fs;
 				ZipEntry entry;
 				int bytes_read;
 
@@ -2434,6 +2443,7 @@ namespace SyncMaster
 				}
 			} catch (Exception e)
 			{
+				if (fs != null) fs.Close();
 				if (tftp.SessionId != 5)
 					MessageBox.Show(e.Message);
 				BestFtp.log.LogError(2, e.Message);

@@ -108,6 +108,10 @@ namespace SyncMaster.Tests
 				TestHelper.WaitFor(() => smtpd.Text.Contains("Status:   \tSuccessful") && smtpd.Text.Contains("END MESSAGE"), 10);
 				Assert.Contains("Subject: File Transfer Status", smtpd.Text);
 				Assert.Contains("name=bgp", smtpd.Text);
+				// the attached record is let go once the mail is sent
+				System.Diagnostics.Process ls = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ls",
+					"-l /proc/" + System.Diagnostics.Process.GetCurrentProcess().Id + "/fd") { RedirectStandardOutput = true, UseShellExecute = false });
+				Assert.DoesNotContain(ls.StandardOutput.ReadToEnd().Split('\n'), l => l.EndsWith("/transfer/bgp"));
 
 				// a refused login is logged and leaves no record
 				File.WriteAllText(configs.configpath + "\\srv", File.ReadAllText(configs.configpath + "\\srv").Replace(w.encrypt("secret"), w.encrypt("wrong")));
@@ -267,7 +271,11 @@ namespace SyncMaster.Tests
 			Sched("ahead\t" + When(tt) + "\tEvery 3 days\tNo", "monthly\t" + When(past) + "\tMonthly\tNo", "hours\t" + When(past) + "\tEvery 2:30\tNo",
 				"off\t" + When(tt) + "\tMonthly\tYes", "bad\tno time\tMonthly\tNo", "withrec\t" + When(past) + "\tEvery 1 days\tNo",
 				"norec\t" + When(past) + "\tMonthly\tNo");
+			// a day/month culture counts the same
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
 			BestFtp.bgti.schedinit();
+			System.Threading.Thread.CurrentThread.CurrentCulture = culture;
 			BestFtp.bgti.OnStop();
 			DateTime now = BestFtp.bgti.now;
 			// a start still ahead runs at that start; a start passed counts from the last run
