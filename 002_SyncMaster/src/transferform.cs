@@ -201,7 +201,7 @@ namespace SyncMaster {
 		}
 		else {
 	                tsfile = new System.IO.FileStream(ppath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
-	                swrt = new StreamWriter(tsfile);
+	                TransferInfo.bgsw = swrt = new StreamWriter(tsfile);
 			// A resume appends to the log left by the paused run and continues from the saved
 			// position.
 			swrt.BaseStream.Seek(0, SeekOrigin.End);
@@ -638,9 +638,12 @@ namespace SyncMaster {
 	private void btnabort_Click(object sender, EventArgs e) {
 		try { tform.Invoke(ab, curidx, "Aborted"); }
 		catch {}
-		// With nothing sent yet, the worker is not aborted and the buttons stay as they are.
-		if (TransferInfo.tftp.totalsent == 0) return;
+		// With no run started, there is nothing to abort and the buttons stay as they are.
+		if (fgtransfer == null) return;
 		try { fgtransfer.Abort(); }
+		catch {}
+		// The aborted run's record is closed here, since the worker does not get to close it.
+		try { TransferInfo.bgsw.Close(); }
 		catch {}
 		btnstop.Enabled = btnabort.Enabled = btnupload.Enabled = btncompare.Enabled = false;
 		btnclose.Enabled = true;

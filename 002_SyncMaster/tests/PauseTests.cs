@@ -45,6 +45,17 @@ namespace SyncMaster.Tests
 			Assert.Equal(400, Directory.GetFiles(to).Length);
 			TestHelper.Click(x, "btnclose_Click");
 
+			// an abort during the first file stops the run too
+			string first = TestHelper.NewDir("to");
+			TransferTests.Profile("many1", "", first, from, "L", "A", "R", "False", "", "");
+			x = TransferTests.Run(w, "many1");
+			TestHelper.Click(x, "btnupload_Click");
+			TestHelper.Click(x, "btnabort_Click");
+			Pump(300);
+			Assert.True(x.btnclose.Enabled);
+			Assert.InRange(Directory.GetFiles(first).Length, 0, 399);
+			TestHelper.Click(x, "btnclose_Click");
+
 			string again = TestHelper.NewDir("to");
 			TransferTests.Profile("many2", "", again, from, "L", "A", "R", "False", "", "");
 			x = TransferTests.Run(w, "many2");
