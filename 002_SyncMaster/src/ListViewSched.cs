@@ -264,6 +264,8 @@ public class ListViewSched : ListView
 
         item.Checked = false;
 
+        // A click on no editable column, the delete column among them, toggles delete below.
+        selectedSubItem = 0;
         for (int i=1 ; i < Columns.Count ; ++i)
         {
             if (xt > left && xt < right)
@@ -272,7 +274,7 @@ public class ListViewSched : ListView
                 break;
             }
             left = right;
-            right = right + Columns[i].Width;
+            if (i + 1 < Columns.Count) right = right + Columns[i + 1].Width;
         }
         // An edit still open elsewhere is committed before a new editor opens.
         if(ptimesel >= 0) 
@@ -308,9 +310,8 @@ public class ListViewSched : ListView
             overitems(frequencyCombo);
             frequencyCombo.Show();
             frequencyCombo.Text = subItemText;
-            // Row index from pixels, e.g. top 57 with header 23 and row height 17 gives row 2;
-            // needs the sizes from ListViewMouseDown.
-            pfreqsel = (item.Bounds.Top - coheight)/itmheight;
+            // The row's own index, whether or not the list is scrolled.
+            pfreqsel = item.Index;
             frequencyCombo.SelectionStart=0;
             frequencyCombo.SelectionLength=0;
         }
@@ -318,13 +319,15 @@ public class ListViewSched : ListView
         {
             ptime.Size = new System.Drawing.Size(right-left, item.Bounds.Bottom-item.Bounds.Top);
             ptime.Location = new System.Drawing.Point(left, item.Bounds.Y);
+            // The editor starts from the clicked cell's value.
+            ptime.Text = subItemText;
             if (ptime.Text == "")
             {
                 DateTime dt = DateTime.Now;
                 ptime.Text = string.Format("{0:MM-dd-yyyy HH:mm}",dt);
             }
-            // Row index from pixels, as for the frequency editor.
-            ptimesel = (item.Bounds.Top - coheight)/itmheight;
+            // The row's own index, as for the frequency editor.
+            ptimesel = item.Index;
             overitems(ptime);
             ptime.Show();
             ptime.Focus();

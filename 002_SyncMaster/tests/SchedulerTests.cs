@@ -82,6 +82,47 @@ namespace SyncMaster.Tests
 		}
 
 		[Fact]
+		public void EditorsOpenOnTheClickedCellOfAScrolledList()
+		{
+			BestFtp w = TestHelper.StartMainWindow();
+			TestHelper.Click(w, "mnusched_Click");
+			schedform f = BestFtp.sform;
+			ListViewSched v = f.schedview;
+			for (int r = 0; r < 40; r++)
+			{
+				TestHelper.Click(f, "btnadd_Click");
+				v.Items[r].SubItems[2].Text = When(DateTime.Today.AddDays(r));
+			}
+			Action<int, int> doubleclick = (row, x) =>
+			{
+				v.ListViewMouseDown(v, new MouseEventArgs(MouseButtons.Left, 2, x, v.Items[row].Bounds.Top + 2, 0));
+				v.ListViewDoubleClick(v, EventArgs.Empty);
+			};
+			// a resized column keeps the columns after it where they are
+			v.Columns[2].Width = 200;
+			doubleclick(0, 50 + 120 + 150);
+			Assert.True(v.ptime.Visible);
+			Assert.False(v.frequencyCombo.Visible);
+			// the time editor shows the clicked row's time
+			doubleclick(3, 50 + 120 + 150);
+			Assert.Equal(When(DateTime.Today.AddDays(3)), v.ptime.Text);
+			// the delete column toggles delete after another column was edited
+			doubleclick(3, 20);
+			Assert.True(v.pdel.Checked);
+			// the frequency goes into the clicked row of a scrolled list
+			v.EnsureVisible(39);
+			Application.DoEvents();
+			doubleclick(39, 50 + 120 + 200 + 20);
+			Assert.True(v.frequencyCombo.Visible);
+			v.frequencyCombo.Text = "Every 2 days";
+			v.GetType().GetMethod("pfreqKeyUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(v, new object[] { v, new KeyEventArgs(Keys.D2) });
+			v.Items[39].Focused = true;
+			v.pflush();
+			Assert.Equal("Every 2 days", v.Items[39].SubItems[3].Text);
+			TestHelper.Click(f, "btnclose_Click");
+		}
+
+		[Fact]
 		public void ScheduledDownloadRunsInTheBackgroundAndMailsItsStatus()
 		{
 			string root = TestHelper.NewDir("ftproot"), local = TestHelper.NewDir("local");
