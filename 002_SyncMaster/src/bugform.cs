@@ -378,7 +378,8 @@ namespace SyncMaster
 			fi2.WriteLine(nums == "" ? "2" : (Convert.ToInt16(nums) + 1).ToString());
 			fi2.Dispose();
 
-			SmtpClient client;
+			SmtpClient client = null;
+			MailMessage msg = null;
 
 			// The counter is already advanced at this point, so a failed send still uses up its
 			// number.
@@ -389,7 +390,7 @@ namespace SyncMaster
 				if (Directory.Exists(f)) BestFtp.fgti.rmtree(f);
 				System.IO.Directory.CreateDirectory(f);
 
-				MailMessage msg = new MailMessage(new MailAddress(from.Text), new MailAddress("bugreport@support.example"));
+				msg = new MailMessage(new MailAddress(from.Text), new MailAddress("bugreport@support.example"));
 				msg.Subject = subject.Text + " on Version " + version.Text;
 
 				if (attach.Text != "")
@@ -415,10 +416,10 @@ namespace SyncMaster
 
 					if (MessageBox.Show("Erase User, Password information in config file ?","Question",MessageBoxButtons.YesNo,MessageBoxIcon.Question) == DialogResult.Yes)
 					{
-						// Only the first 2000 bytes are read. The fourth and fifth lines, user and
-						// password, are overwritten with spaces, and the byte count stays the same
-						// so the other lines keep their positions.
-						byte[] fb = new byte[2000];
+						// The whole file is read. The fourth and fifth lines, user and password, are
+						// overwritten with spaces, and the byte count stays the same so the other
+						// lines keep their positions.
+						byte[] fb = new byte[new FileInfo(f+"\\config."+config.Text).Length];
 						FileStream fs = new FileStream(f+"\\config."+config.Text, FileMode.Open, FileAccess.ReadWrite);
 						int nread = fs.Read(fb, 0, fb.Length);
 						string ss = System.Text.Encoding.ASCII.GetString(fb, 0, nread);
@@ -428,8 +429,8 @@ namespace SyncMaster
 						p = ss.IndexOf('\n',p+1);
 	
 						int i;
-						for (i = p+1; ss[i] != '\n'; i++) fb[i] = 32;
-						for (i++; ss[i] != '\n'; i++) fb[i] = 32;
+						for (i = p+1; i < nread && ss[i] != '\n'; i++) fb[i] = 32;
+						for (i++; i < nread && ss[i] != '\n'; i++) fb[i] = 32;
 
 						// SetLength(0) also moves the position to 0, so the write starts at the
 						// beginning of the file.
@@ -473,6 +474,12 @@ namespace SyncMaster
 				// Any failure from folder setup through Send is reported here, and the dialog
 				// stays open.
 				MessageBox.Show(ex.Message+"\r\nSend bug report failed !");
+			}
+			finally
+			{
+				// The attachments are disposed on their own too, so their files are let go on Mono.
+				if (msg != null) { msg.Attachments.Dispose(); msg.Dispose(); }
+				if (client != null) client.Dispose();
 			}
 
 

@@ -118,11 +118,13 @@ namespace SyncMaster
                 if (freq != "Monthly")
                 {
                         // Skips the six characters of "Every ". For example, "Every 30 days"
-                        // becomes "30 days" and then "30", while "Every 02:30" keeps "02:30".
+                        // becomes "30 days" and then "30", while "Every 02:30" keeps "02:30". A
+                        // number with no word after it, as in "Every 30", leaves nothing, which is
+                        // invalid.
                         string frq = freq.Substring(6);
                         bool hasdp = frq.Contains(":");
                         if (!hasdp)
-                            frq = frq.Substring(0, frq.LastIndexOf(" "));
+                            frq = frq.Substring(0, Math.Max(frq.LastIndexOf(" "), 0));
                         int k = 0;
                         for (; k < frq.Length; k++)
                         {
@@ -132,7 +134,7 @@ namespace SyncMaster
                             if (hasdp && k == 2) continue;
                             break;
                         }
-                        if (k < frq.Length)
+                        if (k < frq.Length || frq == "")
                         {
                             lvi.Selected = true;
                             MessageBox.Show("Column " + j + " " + pname + " has invalid frequency field!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -145,14 +145,14 @@ public class sysconfform : System.Windows.Forms.Form
         sw1.WriteLine(smtpserver.Text);
         sw1.WriteLine(smtpuser.Text);
         sw1.WriteLine(BestFtp.bform.encrypt(smtppword.Text));
+        sw1.Close();
       }
       catch (Exception)
       {
         MessageBox.Show("Failed to save System Configuration!");
+        return;
       }
-      // This runs after the catch, so the file is closed and the settings applied whether or not a
-      // write failed.
-      sw1.Close();
+      // Reached only when the whole file was written and closed; then the settings are applied.
       applyconfig();
       save.Visible = true; 
     }
@@ -306,7 +306,10 @@ public class sysconfform : System.Windows.Forms.Form
       BestFtp.log.LogLevel = clevel.SelectedIndex == 0 ? 4 : clevel.SelectedIndex;
       BestFtp.log.vlevel = (vlevel.SelectedIndex == 0 ? 4 : vlevel.SelectedIndex).ToString()[0];
       BestFtp.log.saveday = saveday.Text;
-      BestFtp.log.loglpp = Convert.ToInt16(loglpp.Text);
+      // A page size that is not a positive number keeps the one in effect, as at start.
+      int lpp;
+      if (int.TryParse(loglpp.Text, out lpp) && lpp > 0)
+        BestFtp.log.loglpp = lpp;
       BestFtp.smtpsvr = smtpserver.Text;
       BestFtp.smtpuser = smtpuser.Text;
       BestFtp.smtppword = smtppword.Text;

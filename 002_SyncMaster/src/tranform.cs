@@ -151,9 +151,11 @@ namespace SyncMaster
 		}
 		private void dsp_tranlist()
 		{
-			// The bare profile file is the latest record; others named profile.suffix list their
-			// suffix, e.g. daily.2 shows 2.
+			// The bare profile file is the latest record; the older ones, named profile.date, list
+			// their date, e.g. "daily.2026-01-02 0304" shows "2026-01-02 0304". Another profile's
+			// files, such as "daily.x", are left out.
 			string pn = profname.Text;
+			DateTime rdt;
 			tranlist.Items.Clear();
 			DirectoryInfo d = new DirectoryInfo(tspath);
 			FileInfo[] fns = d.GetFiles();
@@ -161,8 +163,8 @@ namespace SyncMaster
 				tranlist.Items.Add("Last transfer");
 			foreach (FileInfo f in fns)
 			{
-				if (f.Name.StartsWith(pn + "."))
-					tranlist.Items.Add(f.Name.Substring(f.Name.IndexOf('.') + 1));
+				if (f.Name.StartsWith(pn + ".") && DateTime.TryParseExact(f.Name.Substring(pn.Length + 1), "yyyy-MM-dd HHmm", null, System.Globalization.DateTimeStyles.None, out rdt))
+					tranlist.Items.Add(f.Name.Substring(pn.Length + 1));
 			}
 		}
 		private void tranlist_SelectedIndexChanged(object sender, EventArgs e)
@@ -221,13 +223,14 @@ namespace SyncMaster
 				if (tname.IndexOf("Last ") == 0)
 				{
 					File.Delete(tspath + "\\" + profname.Text);
+					tranlist.Items.Remove(tranlist.SelectedItems[i]);
 				}
 				else
 				{
 					try
 					{
-						tranlist.Items.Remove(tranlist.SelectedItems[i]);
 						File.Delete(tspath + "\\" + profname.Text + "." + tname);
+						tranlist.Items.Remove(tranlist.SelectedItems[i]);
 					}
 					catch (Exception ex)
 					{

@@ -1659,12 +1659,14 @@ namespace SyncMaster
 			// first, check if there are some unexpected files
 			DirectoryInfo ti = new DirectoryInfo(configs.tspath);
 			FileInfo[] fis = ti.GetFiles();
+			DateTime rdt;
 
 			foreach (FileInfo file in fis)
 			{
-				// Any file whose name starts with the profile name plus "." is a dated copy. It is
+				// A file named the profile name, ".", then a record date is a dated copy. It is
 				// deleted once its age exceeds the profile's day count (default 30).
-				if (file.Name.StartsWith(curpname + ".") && (DateTime.Now.Subtract(file.LastWriteTime) > chkts))
+				if (file.Name.StartsWith(curpname + ".") && DateTime.TryParseExact(file.Name.Substring(curpname.Length + 1), "yyyy-MM-dd HHmm", null, System.Globalization.DateTimeStyles.None, out rdt)
+					&& (DateTime.Now.Subtract(file.LastWriteTime) > chkts))
 				{
 					File.Delete(configs.tspath + @"\" + file.Name);
 				}

@@ -83,6 +83,12 @@ namespace SyncMaster.Tests
 			f.allowext.Checked = false;
 			TestHelper.Click(f, "btnsaveconfig_Click");
 			Assert.False(w.extwatch.EnableRaisingEvents);
+			// a page size saved without Enter that is no number keeps the one in effect
+			f.loglpp.Text = "abc";
+			TestHelper.Click(f, "btnsaveconfig_Click");
+			Assert.Equal(200, BestFtp.log.loglpp);
+			f.loglpp.Text = "200";
+			TestHelper.Click(f, "btnsaveconfig_Click");
 			TestHelper.Click(f, "btnpclose_Click");
 			Assert.Null(BestFtp.scform);
 

@@ -44,7 +44,7 @@ namespace SyncMaster.Tests
 			string[][] rows = { new string[] { "p", When(DateTime.Now.AddDays(1)), "Every 02:30", "No" },
 				new string[] { "nosuch", When(DateTime.Now), "Monthly", "No" }, new string[] { "p", "not a time", "Monthly", "No" },
 				new string[] { "p", When(DateTime.Now), "Every x days", "No" }, new string[] { "System Cleanup", When(DateTime.Now), "Monthly", "No" },
-				new string[] { "p", When(DateTime.Now), "Monthly", "No" } };
+				new string[] { "p", When(DateTime.Now), "Monthly", "No" }, new string[] { "p", When(DateTime.Now), "Every 5", "No" } };
 			foreach (string[] r in rows)
 			{
 				TestHelper.Click(f, "btnadd_Click");
@@ -66,7 +66,7 @@ namespace SyncMaster.Tests
 			using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
 			{
 				TestHelper.Click(f, "btnsave_Click");
-				Assert.Equal(3, boxes.Closed);
+				Assert.Equal(4, boxes.Closed);
 			}
 			BestFtp.bgti.OnStop();
 			string[] saved = File.ReadAllLines(configs.progpath + "\\sched");

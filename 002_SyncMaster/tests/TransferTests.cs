@@ -243,9 +243,14 @@ namespace SyncMaster.Tests
 			// another profile's records, old enough to go
 			File.WriteAllText(configs.tspath + "\\bigp.2026-01-01 0000", "");
 			File.SetLastWriteTime(configs.tspath + "\\bigp.2026-01-01 0000", DateTime.Now.AddDays(-40));
+			// and those of a profile named with a dot after it
+			File.WriteAllText(configs.tspath + "\\p.x", "");
+			File.WriteAllText(configs.tspath + "\\p.x.2026-01-01 0000", "");
+			File.SetLastWriteTime(configs.tspath + "\\p.x.2026-01-01 0000", DateTime.Now.AddDays(-40));
 			BestFtp.fgti.curpname = "p";
 			BestFtp.fgti.checklist();
 			Assert.True(File.Exists(configs.tspath + "\\bigp.2026-01-01 0000"));
+			Assert.True(File.Exists(configs.tspath + "\\p.x.2026-01-01 0000"));
 			TestHelper.Click(w, "mnutran_Click");
 			tranform t = BestFtp.tform;
 			TestHelper.Get<ComboBox>(t, "profname").SelectedItem = "p";
@@ -259,6 +264,12 @@ namespace SyncMaster.Tests
 			using (new TestHelper.BoxCloser("OK"))
 				TestHelper.Click(t, "btndel_Click");
 			Assert.False(File.Exists(configs.tspath + "\\p.2026-01-02 0304"));
+			// deleting the last transfer takes it off the list too
+			list.Items[0].Selected = true;
+			using (new TestHelper.BoxCloser("OK"))
+				TestHelper.Click(t, "btndel_Click");
+			Assert.False(File.Exists(configs.tspath + "\\p"));
+			Assert.Empty(list.Items);
 			t.Close();
 			Assert.Null(BestFtp.tform);
 		}
