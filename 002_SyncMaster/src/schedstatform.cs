@@ -62,7 +62,12 @@ namespace SyncMaster
 			ListViewItem lt;
 			string sname, path;
 			if (BestFtp.scheds.Count <= 0)
+			{
+				// An empty queue names no profile, and the clock is still brought up to date.
+				lblprofname.Text = "";
+				lblcurtime.Text = DateTime.Now.ToString();
 				return;
+			}
 			int i;
 			DateTime dt;
 			for (i = 0; i < BestFtp.scheds.Count; i++)
@@ -127,7 +132,8 @@ namespace SyncMaster
 			return s;
 		}
 		/// <summary>
-		/// Runs on a pool thread and only stops the timer once the form reference is cleared.
+		/// Runs on a pool thread and stops the timer once the form reference is cleared; while the
+		/// form is open, each tick redraws the view on the UI thread.
 		/// </summary>
 		private void dsp_schedevent(object sender, ElapsedEventArgs e)
 		{
@@ -136,7 +142,10 @@ namespace SyncMaster
 				schedtr.Enabled = false;
 			}
 			else
+			{
 				schedtr.Enabled = true;
+				Invoke(OnviewupdateEvent, (object)this);
+			}
 		}
 		private void timerinit()
 		{

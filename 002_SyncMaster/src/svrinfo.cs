@@ -147,6 +147,7 @@ namespace SyncMaster
 				FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 	      		StreamReader sr = new StreamReader(fs);
 				string rec = sr.ReadToEnd();
+				sr.Close();
 				// Folding CRLF to LF first lets files with either line ending split the same way.
 				string[] fields = rec.Replace("\r\n", "\n").Split('\n');
 				int n = 0;
@@ -176,7 +177,6 @@ namespace SyncMaster
 				ModifyTimeCommand = fields[n++];
 				time12 = Convert.ToInt16(fields[n++]);
 				timeadj = Convert.ToDouble(fields[n++]);
-				sr.Close();
 			}
 			catch (Exception e)
 			{

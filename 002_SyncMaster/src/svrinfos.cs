@@ -76,17 +76,17 @@ namespace SyncMaster
             StreamReader r = new StreamReader(F);
             if (r == null) return (false);
             string filecont = r.ReadToEnd();
+            r.Close();
             Char[] delimiterChars = { '\n', '\r' };
             string[] s = filecont.Split(delimiterChars);
             ftpaddr = s[0];
             user = s[2];
-            pword = s[4];
+            pword = BestFtp.bform.decrypt(s[4]);
             port = s[6];
             lcpath = s[8];
             rmpath = s[10];
             llcpath = s[12];
             lrmpath = s[14];
-            r.Close();
             return (true);
            
         }
@@ -98,7 +98,7 @@ namespace SyncMaster
             if (w == null) return (false);
             w.WriteLine(ftpaddr); //0
             w.WriteLine(user); // 2
-            w.WriteLine(pword); // 4
+            w.WriteLine(BestFtp.bform.encrypt(pword)); // 4, encrypted as in svrinfo
             w.WriteLine(port); // 6
             w.WriteLine(lcpath);//8
             w.WriteLine(rmpath); // 10
