@@ -33,7 +33,7 @@ namespace SyncMaster.Tests
 		[Fact]
 		public void ATimeoutAbortsTheSessionOnceWhileItsMessageIsOpen()
 		{
-			TestHelper.StartMainWindow();
+			BestFtp w = TestHelper.StartMainWindow();
 			System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 			l.Start();
 			FtpSession s = new FtpSession { SessionId = 1 };
@@ -41,13 +41,22 @@ namespace SyncMaster.Tests
 			s.cmdsocket.Connect(l.LocalEndpoint);
 			s.ftptimer = new tcptimer();
 			s.ftptimer.Initialize(s, 200);
+			// the elapses come to this thread, where the message boxes are counted
+			s.ftptimer.timer.SynchronizingObject = w;
 			s.ftptimer.start();
 			System.Threading.Thread.Sleep(1200);
-			int open = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Count(f => f.GetType().Name.Contains("MessageBox"));
 			using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
-				TestHelper.WaitFor(() => boxes.Closed >= open, 10);
-			Assert.True(s.timeout);
-			Assert.Equal(1, open);
+			{
+				DateTime end = DateTime.Now.AddSeconds(2);
+				while (DateTime.Now < end)
+				{
+					System.Windows.Forms.Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				Assert.True(s.timeout);
+				Assert.Equal(1, boxes.Closed);
+			}
+			s.cmdsocket.Close();
 			l.Stop();
 		}
 
