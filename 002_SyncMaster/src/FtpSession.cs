@@ -210,11 +210,11 @@ namespace SyncMaster
 
             if (xform != null && !xform.InvokeRequired)
                 xform.lblstatus.Text = "Connecting to " + ftpaddr + " ........";
-            IPEndPoint ep = new IPEndPoint(hipaddr, Convert.ToInt32(sic.getport()));
-
             curftp.cmdsocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             try
             {
+                // A port that is no number or out of range fails here too, with its message.
+                IPEndPoint ep = new IPEndPoint(hipaddr, Convert.ToInt32(sic.getport()));
                 curftp.cmdsocket.Connect(ep);
             }
             catch (Exception x)

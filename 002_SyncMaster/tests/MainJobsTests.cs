@@ -106,6 +106,12 @@ namespace SyncMaster.Tests
 					TestHelper.Click(w, "ftpconn_Click");
 					TestHelper.WaitFor(() => boxes.Closed > before, 10);
 					Assert.Null(BestFtp.bftp.cmdsocket);
+
+					// a port out of range is refused with a message
+					before = boxes.Closed;
+					Fill(w, "Ftp", "127.0.0.1", 212121, "sync", "secret");
+					TestHelper.Click(w, "ftpconn_Click");
+					TestHelper.WaitFor(() => boxes.Closed > before, 10);
 				}
 			}
 		}
