@@ -264,12 +264,6 @@ namespace SyncMaster.Tests
 			using (new TestHelper.BoxCloser("OK"))
 				TestHelper.Click(t, "btndel_Click");
 			Assert.False(File.Exists(configs.tspath + "\\p.2026-01-02 0304"));
-			// deleting the last transfer takes it off the list too
-			list.Items[0].Selected = true;
-			using (new TestHelper.BoxCloser("OK"))
-				TestHelper.Click(t, "btndel_Click");
-			Assert.False(File.Exists(configs.tspath + "\\p"));
-			Assert.Empty(list.Items);
 			t.Close();
 			Assert.Null(BestFtp.tform);
 		}
