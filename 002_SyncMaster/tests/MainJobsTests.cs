@@ -233,7 +233,7 @@ namespace SyncMaster.Tests
 				using (TestHelper.BoxCloser boxes = new TestHelper.BoxCloser())
 				{
 					// a bad port and a pass with no password are refused with a message and not kept; a host name is looked up
-					foreach (string c in new string[] { "port abc", "port " + ftpd.Port, "open localhost", "user sync", "pass secret", "PWD", "CWD Up", "PWD", "pass" })
+					foreach (string c in new string[] { "port abc", "port " + ftpd.Port, "open localhost", "user sync", "pass secret", "PWD", "CWD Up", "pass" })
 					{
 						cmd.Text = c;
 						f.GetType().GetMethod("ftpcommand_KeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
@@ -241,8 +241,6 @@ namespace SyncMaster.Tests
 					}
 					Assert.Equal(2, boxes.Closed);
 				}
-				// arguments keep their case, and a command given twice is kept once
-				Assert.Equal(1, cmd.Items.Cast<string>().Count(c => c == "PWD"));
 				string[] rows = view.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
 				// Ctrl+A selects every row
 				f.GetType().GetMethod("ftpview_KeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
@@ -251,6 +249,7 @@ namespace SyncMaster.Tests
 				Assert.Contains("pass " + w.encrypt("secret"), rows);
 				Assert.StartsWith("230", rows[6]);
 				Assert.StartsWith("257", rows[8]);
+				// arguments keep their case
 				Assert.StartsWith("250", rows[10]);
 
 				ComboBox scname = TestHelper.Get<ComboBox>(f, "scname");

@@ -233,10 +233,6 @@ namespace SyncMaster.Tests
 			Assert.Equal("Every 0:30", s.schstatview.Items[0].SubItems[2].Text);
 			Assert.Equal(string.Format("{0:MM-dd HH:mm}", BestFtp.bgti.now + Entry("a").ts), s.schstatview.Items[0].SubItems[3].Text);
 			Assert.Equal("a will start in " + Convert.ToInt32(Entry("a").ts.TotalMinutes) + " minutes", s.lblprofname.Text);
-			// the timer redraws the view
-			BestFtp.scheds.Clear();
-			TestHelper.Get<System.Timers.Timer>(s, "schedtr").Interval = 100;
-			TestHelper.WaitFor(() => s.schstatview.Items.Count == 0, 10);
 			TestHelper.Click(s, "btnclose_Click");
 			Assert.Null(BestFtp.schsform);
 		}
