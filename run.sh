@@ -4,7 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 PKGS="mono-devel libmono-system-ldap4.0-cil libmono-system-management4.0-cil xvfb xauth proftpd-core python3-aiosmtpd"
 NUGET="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
-OUT=002_SyncMaster/bin/Release/net48
+OUT=SyncMaster/bin/Release/net48
 
 install() {
   local missing=""
@@ -16,8 +16,8 @@ install() {
 }
 
 build() {
-  dotnet build 001_ConsoleApplication1 -c Release -nologo -v q
-  dotnet build 002_SyncMaster/tests -c Release -nologo -v q
+  dotnet build ConsoleApplication1 -c Release -nologo -v q
+  dotnet build SyncMaster/tests -c Release -nologo -v q
 }
 
 case "${1:-test}" in
@@ -26,7 +26,7 @@ case "${1:-test}" in
     build
     out=$(mktemp)
     MONO_IOMAP=all timeout 900 xvfb-run -a mono "$NUGET/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-      002_SyncMaster/tests/bin/Release/net48/SyncMaster.Tests.dll -noshadow | tee "$out"
+      SyncMaster/tests/bin/Release/net48/SyncMaster.Tests.dll -noshadow | tee "$out"
     sed -nE 's/.*Total: ([0-9]+), Errors: ([0-9]+), Failed: ([0-9]+), Skipped: ([0-9]+).*/\1 \2 \3 \4/p' "$out" |
       awk '{ printf "tests: %d passed, %d failed, %d skipped\n", $1 - $2 - $3 - $4, $2 + $3, $4 }'
     ;;
@@ -43,7 +43,7 @@ case "${1:-test}" in
     fi
     ;;
   kill)
-    exec mono 001_ConsoleApplication1/bin/Release/net48/ConsoleApplication1.exe
+    exec mono ConsoleApplication1/bin/Release/net48/ConsoleApplication1.exe
     ;;
   ftpd)
     # ProFTPD in the foreground on 127.0.0.1, serving DIR to one user
