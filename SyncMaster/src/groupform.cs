@@ -31,7 +31,7 @@ namespace SyncMaster
 		private string crmdir;
 		private bool pause=false;
 		private int pausepos=0;
-		private char ola1=' ';			// the action a compare stands in for
+		private char savedaction=' ';	// the action a compare stands in for
 		private bool compare=false;
 		private bool compared=false;
 		public long total=0;
@@ -89,10 +89,7 @@ namespace SyncMaster
 			BestFtp.bftp.lcname=bform.lcpath.Text;
 			BestFtp.bftp.rmname=bform.rmpath.Text;
 
-			Label rtf=btnpause,i1=btnabort,i2=btnclose,i3=btnok;
-			Label cop=btncompare;
-
-			cop.Enabled=i1.Enabled=i2.Enabled=i3.Enabled=rtf.Enabled
+			btncompare.Enabled=btnabort.Enabled=btnclose.Enabled=btnok.Enabled=btnpause.Enabled
 				=ControlBox=false;
 
 			// 300 is the full scale that mainproc and udstatus also use.
@@ -105,14 +102,14 @@ namespace SyncMaster
 
 		private void groupform_Load(object sender, System.EventArgs e)
 		{
-			ListViewItem ht;
-			ListView vtmp;
-			System.Threading.Thread pc;
+			ListViewItem item;
+			ListView view;
+			System.Threading.Thread lister;
 			string sn;
-			long ht7;
+			long len;
 			int i;
 			string str;
-			int ht1;
+			int pos;
 
 			switch (action)
 			{
@@ -176,33 +173,33 @@ namespace SyncMaster
 
 			
 			// Bypass the ".." items & for files & directory
-			if (local) vtmp=bftpform.lcview;
-			else vtmp=bftpform.rmview;
+			if (local) view=bftpform.lcview;
+			else view=bftpform.rmview;
             // get the selected items from the view
-			for (i=0;i<vtmp.SelectedItems.Count;i++)
+			for (i=0;i<view.SelectedItems.Count;i++)
 			{
                 // current item
-				ht=vtmp.SelectedItems[i];
+				item=view.SelectedItems[i];
 
 				// The parent-folder entry is never part of a group.
-				if (ht.Text == "..") continue;
+				if (item.Text == "..") continue;
 
                 // attr1 : name
-				sn=ht.Text;
+				sn=item.Text;
 
 				// File
-				if (ht.ImageIndex != 0)
+				if (item.ImageIndex != 0)
 				{
 					// Strip thousands separators before converting. For example, "1,234,567"
 					// becomes 1234567.
-					str=ht.SubItems[1].Text;
-					while ((ht1=str.IndexOf(',')) >= 0) str=str.Remove(ht1,1);
-					ht7=System.Convert.ToInt64(str);
-					total+=ht7;		// Total
+					str=item.SubItems[1].Text;
+					while ((pos=str.IndexOf(',')) >= 0) str=str.Remove(pos,1);
+					len=System.Convert.ToInt64(str);
+					total+=len;		// Total
 
 					ListViewItem ls=groupview.Items.Add(sn);
-					ls.SubItems.Add(ht.SubItems[1].Text);
-					ls.SubItems.Add(ht.SubItems[2].Text);
+					ls.SubItems.Add(item.SubItems[1].Text);
+					ls.SubItems.Add(item.SubItems[2].Text);
 					ls.SubItems.Add("");
 				}
 				else
@@ -210,11 +207,11 @@ namespace SyncMaster
 					files.Add(sn);
 					// dts, lens and files stay parallel. Each selected folder gets one entry in
 					// all three.
-					dts.Add(System.DateTime.Parse(ht.SubItems[2].Text));
+					dts.Add(System.DateTime.Parse(item.SubItems[2].Text));
 					try
 					{
 						// A size column that is not numeric counts as 0 bytes.
-						lens.Add(System.Convert.ToInt64(ht.SubItems[1].Text));
+						lens.Add(System.Convert.ToInt64(item.SubItems[1].Text));
 					}
 					catch
 					{
@@ -224,8 +221,8 @@ namespace SyncMaster
 			}
 
 			// View
-			pc=new System.Threading.Thread(new System.Threading.ThreadStart(getflist));
-			pc.Start();
+			lister=new System.Threading.Thread(new System.Threading.ThreadStart(getflist));
+			lister.Start();
 		}
 
 		// Get the file/directory list by "List"
@@ -253,7 +250,7 @@ namespace SyncMaster
 				try
 				{
 					// The name "-1" tells additem to close the dialog, because nothing was found.
-					gform.Invoke(udviewevent,(Object)"-1","","");			// Close Dialog
+					gform.Invoke(udviewevent,"-1","","");			// Close Dialog
 				}
 				catch
 				{
@@ -273,7 +270,7 @@ namespace SyncMaster
 				{
 					// The empty name tells additem that listing is finished, which enables the
 					// buttons.
-					gform.Invoke(udviewevent,(Object)"","","");		// Start the Work
+					gform.Invoke(udviewevent,"","","");		// Start the Work
 				}
 				catch
 				{
@@ -327,7 +324,7 @@ namespace SyncMaster
 						newd=String.Format("{0:###,###,###}",fi.Length);
 					try
 					{
-						gform.Invoke(udviewevent,(Object)(bdir+"\\"+Path.GetFileName(file)),newd,
+						gform.Invoke(udviewevent,bdir+"\\"+Path.GetFileName(file),newd,
 							String.Format("{0:MM-dd-yyyy HH:mm}",fi.LastWriteTime));
 					}
 					catch
@@ -345,7 +342,7 @@ namespace SyncMaster
 		private void getrdir(string bdir)
 		{
 			char[] sep={'\n'};
-			string[] str1;
+			string[] fields;
 
 			string str=BestFtp.bftp.getrls(BestFtp.bftp,"LIST -aL "+bdir);
 			string[] flist=str.Split(sep);
@@ -358,29 +355,27 @@ namespace SyncMaster
 				// '\n'.
 				if (tmp.Length <= 4) continue;
 
-				str1=BestFtp.bftp.parse(tmp);
+				fields=BestFtp.bftp.parse(tmp);
 
 				// ., ..
-				string ssv=str1[0];
-				string ttv=ssv;
+				string entry=fields[0];
 				// Skip the current and parent entries and any name containing a path separator.
-				if (ssv == "" || ttv == "." || ttv == ".."
-					|| ssv.IndexOfAny(new char[] {'/','\\'}) >= 0) continue;
+				if (entry == "" || entry == "." || entry == ".."
+					|| entry.IndexOfAny(new char[] {'/','\\'}) >= 0) continue;
 
-				string file=bdir+"/"+str1[0];
+				string file=bdir+"/"+fields[0];
 
 				// Copy File
-				if (!str1[3].Contains("DIR"))
+				if (!fields[3].Contains("DIR"))
 				{
-					str=str1[0];
-					long hm2=System.Convert.ToInt64(str1[1]);
-					if (hm2 == 0) str="0";
+					long len=System.Convert.ToInt64(fields[1]);
+					if (len == 0) str="0";
 					else
-						str=String.Format("{0:###,###,###}",hm2);
-					total+=hm2;		// Total
+						str=String.Format("{0:###,###,###}",len);
+					total+=len;		// Total
 					try
 					{
-						gform.Invoke(udviewevent,(Object)file,str,str1[2]);
+						gform.Invoke(udviewevent,file,str,fields[2]);
 					}
 					catch
 					{
@@ -449,10 +444,8 @@ namespace SyncMaster
 			proc=new System.Threading.Thread(new System.Threading.ThreadStart(mainproc));
 			proc.Start();
 
-			Label up=btnok,down=btnclose;
-			Label left=btncompare;
 			btnabort.Enabled=btnpause.Enabled=
-				left.Enabled=down.Enabled=up.Enabled=false;
+				btncompare.Enabled=btnclose.Enabled=btnok.Enabled=false;
 			btnpause.Enabled=btnabort.Enabled=true;
 		}
 
@@ -464,32 +457,32 @@ namespace SyncMaster
 
             // variable
 			ListViewItem item;
-			string vvs;
-			int ihm4;
-			int i,sidx=groupview.SelectedItems.Count;
+			string len;
+			int pos;
+			int i,nselected=groupview.SelectedItems.Count;
 
             // do not need the filename list
 			files.Clear();
 			// Dates and lengths are collected only on the first pass, while dts is empty. Later
 			// passes reuse them, so dts[i] and lens[i] stay indexed by list row.
-			int n1=dts.Count;
+			int ndts=dts.Count;
 			for (i=0;i<groupview.Items.Count;i++)
 			{
                 // get each item of the list
 				item=groupview.Items[i];
 
 				// Every row's date and length, selected or not, so dts[i] and lens[i] match row i
-				if (n1 <= 0)
+				if (ndts <= 0)
 				{
 					dts.Add(System.DateTime.Parse(item.SubItems[2].Text));
 				
-					vvs=item.SubItems[1].Text;
-					while ((ihm4=vvs.IndexOf(',')) > 0) vvs=vvs.Remove(ihm4,1);
-					lens.Add(System.Convert.ToInt64(vvs));
+					len=item.SubItems[1].Text;
+					while ((pos=len.IndexOf(',')) > 0) len=len.Remove(pos,1);
+					lens.Add(System.Convert.ToInt64(len));
 				}
 
                 // if no item before or in the select list
-				if (sidx == 0 || item.Selected)
+				if (nselected == 0 || item.Selected)
 				{
 					// Compared List
 					if (compared && (item.SubItems[3].Text == null
@@ -500,9 +493,6 @@ namespace SyncMaster
 					else
 					{
 						// Selected And Not Compared
-						vvs=item.SubItems[1].Text;
-						while ((ihm4=vvs.IndexOf(',')) > 0) vvs=vvs.Remove(ihm4,1);
-
 						files.Add(item.Text);
 					}
 				}
@@ -575,14 +565,14 @@ namespace SyncMaster
 			// Compare
 			else
 			{
-				// Compare temporarily switches action to 'c' and saves the real action in ola1. It
+				// Compare temporarily switches action to 'c' and saves the real action in savedaction. It
 				// is restored after the loop only if not paused, so a paused compare resumes still
 				// as 'c' and is restored when the resumed run ends.
-				ola1=' ';
+				savedaction=' ';
 				totalsent=0;
 				if (compare && (action == 'u' || action == 'd'))
 				{
-					ola1=action;
+					savedaction=action;
 					action='c';
 				}
 				i=0;
@@ -621,7 +611,7 @@ namespace SyncMaster
 				// StatusBar
 				try
 				{
-					gform.Invoke(statusevent,(Object)(-4),((int)elapse).ToString());
+					gform.Invoke(statusevent,-4,((int)elapse).ToString());
 				}
 				catch
 				{
@@ -630,9 +620,9 @@ namespace SyncMaster
 			}
 
 			// Back from Compare
-			if (ola1 != ' ' && !pause)
+			if (savedaction != ' ' && !pause)
 			{
-				action=ola1;;
+				action=savedaction;
 				compared=true;
 			}
 			// Delete Finished
@@ -701,7 +691,7 @@ namespace SyncMaster
 
 		private void dolact(string fname,DateTime dt)
 		{
-			bool yv=true;
+			bool ok=true;
 
 			try
 			{
@@ -713,11 +703,11 @@ namespace SyncMaster
 						{
 							if (!bftpform.comparefile(crmdir+"\\"+fname,clcdir+"\\"+fname))
 							{
-								gform.Invoke(statusevent,(Object)curidx,"Different");
+								gform.Invoke(statusevent,curidx,"Different");
 							}
 							else
 							{
-								gform.Invoke(statusevent,(Object)curidx,"Same");
+								gform.Invoke(statusevent,curidx,"Same");
 							}
 						}
 						catch
@@ -728,12 +718,12 @@ namespace SyncMaster
 
 					// Download
 					case 'd':
-						yv=copylfile(crmdir,clcdir,fname,dt);
+						ok=copylfile(crmdir,clcdir,fname,dt);
 						break;
 
 					// Upload
 					case 'u':
-						yv=copylfile(clcdir,crmdir,fname,dt);
+						ok=copylfile(clcdir,crmdir,fname,dt);
 						break;
 
 					// Remote Delete File
@@ -749,19 +739,19 @@ namespace SyncMaster
 			}
 			catch
 			{
-				yv=false;
+				ok=false;
 			}
 
 			// Write Result
 			try
 			{
-				if (yv)
+				if (ok)
 				{
-					gform.Invoke(statusevent,(Object)curidx,"Completed");
+					gform.Invoke(statusevent,curidx,"Completed");
 				}
 				else
 				{
-					gform.Invoke(statusevent,(Object)curidx,"Failed");
+					gform.Invoke(statusevent,curidx,"Failed");
 				}
 			}
 			catch
@@ -805,7 +795,7 @@ namespace SyncMaster
 
 		private void doact(string fname,DateTime dt)
 		{
-			char ant;
+			char sep;
 			string tmpn;
 
 			switch (action)
@@ -813,11 +803,11 @@ namespace SyncMaster
 				// Compare
 				case 'c':
 				case 'C':
-					ant='\\';
-					if (action == 'C') ant='/';
+					sep='\\';
+					if (action == 'C') sep='/';
 					// The temporary copy is named after the last path segment. Remote compare
 					// paths use '/', local ones use '\'.
-					tmpn=BestFtp.tempdir+ "\\" + fname.Substring(fname.LastIndexOf(ant) + 1);
+					tmpn=BestFtp.tempdir+ "\\" + fname.Substring(fname.LastIndexOf(sep) + 1);
 					try
 					{
 						if (!BestFtp.bftp.download(BestFtp.bftp,fname.Replace('\\','/'),tmpn,dt))
@@ -910,18 +900,18 @@ namespace SyncMaster
 		private void groupview_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
 			ListViewItem item;
-			bool pl=true;
+			bool allselect=true;
 			int ch=e.KeyChar;
 
 			// Toggle
 			if (ch == 0x01)
 			{
-				if (groupview.SelectedItems.Count > 0) pl=false;
+				if (groupview.SelectedItems.Count > 0) allselect=false;
 				for (int i = 0; i < groupview.Items.Count; i++)
 				{
 					item=groupview.Items[i];
 					if (item.Text == "." || item.Text == "..") continue;
-					item.Selected=pl;
+					item.Selected=allselect;
 				}
 			}
 		}
@@ -956,12 +946,8 @@ namespace SyncMaster
 		{
 			// Re-enables the main window's controls that disable_controls turned off while this
 			// dialog is open.
-			Label up=bftpform.btnup,down=bftpform.btndown;
-			ListView vtmp2=bftpform.rmview,vtmp1=bftpform.lcview;
-			Label cv1=bftpform.ftpconn;
-
-			bftpform.btndisconn.Enabled=cv1.Enabled=vtmp1.Enabled=
-				vtmp2.Enabled=down.Enabled=up.Enabled=true;
+			bftpform.btndisconn.Enabled=bftpform.ftpconn.Enabled=bftpform.lcview.Enabled=
+				bftpform.rmview.Enabled=bftpform.btndown.Enabled=bftpform.btnup.Enabled=true;
 			BestFtp.gform=null;
 			bftpform.lcview.SelectedItems.Clear();
 			bftpform.rmview.SelectedItems.Clear();
@@ -970,12 +956,8 @@ namespace SyncMaster
 		// Disable
 		private void disable_controls()
 		{
-			Label up=bftpform.btnup,down=bftpform.btndown;
-			ListView vtmp2=bftpform.rmview,vtmp1=bftpform.lcview;
-			Label cv1=bftpform.ftpconn;
-
-			bftpform.btndisconn.Enabled=cv1.Enabled=vtmp1.Enabled=
-				vtmp2.Enabled=down.Enabled=up.Enabled=false;
+			bftpform.btndisconn.Enabled=bftpform.ftpconn.Enabled=bftpform.lcview.Enabled=
+				bftpform.rmview.Enabled=bftpform.btndown.Enabled=bftpform.btnup.Enabled=false;
 		}
 
 		private void btnabort_Click(object sender, System.EventArgs e)
@@ -985,23 +967,18 @@ namespace SyncMaster
             proc.Abort();
 			btnclose.Enabled=true;
 
-			Label up=btnok;
-			Label left=btncompare;
-			left.Enabled=up.Enabled=false;
+			btncompare.Enabled=btnok.Enabled=false;
 			btnpause.Enabled=btnabort.Enabled=false;
 		}
 
 		// Compare
 		private void btncompare_Click(object sender, System.EventArgs e)
 		{
-			char bba=action;
 			compare=true;					// Compare
 			compared=false;
 			// As with OK, a paused run keeps its list so the compare resumes at pausepos.
 			if (!pause) proclist();			// Result List
 
-			Label up=btnok, down=btnclose;
-			Label left=btncompare;
 			btncompare.Enabled=btnclose.Enabled=btnok.Enabled=false;
 			btnpause.Enabled=btnabort.Enabled=true;
 			proc=new System.Threading.Thread(new System.Threading.ThreadStart(mainproc));
