@@ -107,7 +107,7 @@ namespace SyncMaster
             }
             if (curftp.ftpevent == null)
                 curftp.ftpevent += new ftpeventtype(ValidateSession);
-            BestFtp.log.LogInfo((int)SessionId, " status:    Connection to " + ftpaddr + " is established!");
+            BestFtp.log.LogInfo(SessionId, " status:    Connection to " + ftpaddr + " is established!");
             if (getresponse(curftp.cmdsocket) != 220)
             {
                 sendquit(curftp);
@@ -131,7 +131,7 @@ namespace SyncMaster
             }
             logined = true;
 
-            BestFtp.log.LogInfo((int)SessionId, " status:    Login Successful!");
+            BestFtp.log.LogInfo(SessionId, " status:    Login Successful!");
             if (xform != null && !xform.InvokeRequired)
                 xform.lblstatus.Text = ftpaddr + " connected !";
 
@@ -191,7 +191,7 @@ namespace SyncMaster
                 }
                 catch
                 {
-                    BestFtp.log.LogError((int)SessionId, "Invalid host address " + ftpaddr + "!");
+                    BestFtp.log.LogError(SessionId, "Invalid host address " + ftpaddr + "!");
                     return (null);
                 }
             }
@@ -203,7 +203,7 @@ namespace SyncMaster
                 }
                 catch
                 {
-                    BestFtp.log.LogError((int)SessionId, "Invalid host address " + ftpaddr + "!");
+                    BestFtp.log.LogError(SessionId, "Invalid host address " + ftpaddr + "!");
                     return (null);
                 }
             }
@@ -316,18 +316,16 @@ namespace SyncMaster
                 sendcmd(curftp, "SITE LISTFMT 1");
 
             int posn = command.IndexOf('.');
-            int posn1 = posn;
-            if (posn > 0 && command[posn1 - 1] == ' ' && command.Length > posn1 + 2 && command[posn1 + 1] == '/')
-                command = command.Remove(posn1, 2);
+            if (posn > 0 && command[posn - 1] == ' ' && command.Length > posn + 2 && command[posn + 1] == '/')
+                command = command.Remove(posn, 2);
 
             dsocket = createdsocket(curftp);
             if (dsocket == null)
                 return ("");
 
             int rcode = sendcmd(curftp, command);
-            int code = rcode;
 
-            if (rcode != 125 && code != 150)
+            if (rcode != 125 && rcode != 150)
             {
                 dsocket.Close();
                 curftp.ftptimer.Stop();
@@ -347,7 +345,7 @@ namespace SyncMaster
 
             dsocket.Close();
 
-            if ((code = getresponse(curftp.cmdsocket)) != 226)
+            if (getresponse(curftp.cmdsocket) != 226)
             {
                 curftp.ftptimer.Stop();
                 return ("");
@@ -453,7 +451,6 @@ namespace SyncMaster
                 return (false);
             }
 
-            long fsz = Fs.Length;
             if (resume)
             {
                 offset = Fs.Length;
@@ -483,7 +480,7 @@ namespace SyncMaster
             DateTime dt1 = System.DateTime.Now;
             loffset = offset;
 
-            string uri;
+            string stat;
             int prbval;
             double ratekbs;
             if (thisform != null && thisform.InvokeRequired)
@@ -497,9 +494,9 @@ namespace SyncMaster
                     ratekbs = ((double)(offset - loffset) / (double)(DateTime.Now - dt1).TotalMilliseconds);
                     prbval = updateprb(curftp, offset);
                     if (prbval > 300) prbval = 300;
-                    uri = string.Format("{0:##,###,###.##} KB / {1:###.##} KBps", offset / 1000.0, ratekbs);
+                    stat = string.Format("{0:##,###,###.##} KB / {1:###.##} KBps", offset / 1000.0, ratekbs);
                     try {
-                        thisform.Invoke(ftpstatusevent, curidx, uri, prbval);
+                        thisform.Invoke(ftpstatusevent, curidx, stat, prbval);
                     }
                     catch { }
 
@@ -593,16 +590,15 @@ namespace SyncMaster
                 dtsocket.Close();
                 return (false);
             }
-            if (offset > 0) Fs.Seek((long)offset, SeekOrigin.Begin);
+            if (offset > 0) Fs.Seek(offset, SeekOrigin.Begin);
 
             int len, cc = 20;
             loffset = offset;
             DateTime dt1 = System.DateTime.Now;
 
-            string uri;
+            string stat;
             int prbval;
             double speed;
-            TimeSpan ts2;
 
             if (thisform != null && thisform.InvokeRequired)
                 thisform.Invoke(ftpstatusevent, curidx, "Starting", 0);
@@ -610,7 +606,6 @@ namespace SyncMaster
             {
                 if (cc == 0)
                 {
-                    ts2 = DateTime.Now - dt1;
                     double ms = (DateTime.Now - dt1).TotalMilliseconds;
                     if (ms == 0)
                         speed = (offset - loffset) / 1000;
@@ -619,10 +614,10 @@ namespace SyncMaster
 
                     prbval = updateprb(curftp, offset);
                     if (prbval > 300) prbval = 300;
-                    uri = string.Format("{0:##,###,###.##} KB / {1:###.##} KBps", offset / 1000.0, speed);
+                    stat = string.Format("{0:##,###,###.##} KB / {1:###.##} KBps", offset / 1000.0, speed);
                     try
                     {
-                        thisform.Invoke(ftpstatusevent, curidx, uri, prbval);
+                        thisform.Invoke(ftpstatusevent, curidx, stat, prbval);
                     }
                     catch { }
 
@@ -708,10 +703,9 @@ namespace SyncMaster
 
         public bool settls(FtpSession curftp)
         {
-            int rcode;
-            if ((rcode = sendcmd(curftp, "PBSZ 0")) != 200)
+            if (sendcmd(curftp, "PBSZ 0") != 200)
                 return (false);
-            if ((rcode = sendcmd(curftp, "PROT P")) != 200)
+            if (sendcmd(curftp, "PROT P") != 200)
                 return (false);
             return (true);
         }
@@ -782,10 +776,9 @@ namespace SyncMaster
 
             dirname = dirname.Replace('\\', '/');
             int rcode = sendcmd(curftp, "MKD " + dirname);
-            int code = rcode;
 
 
-            if (rcode != 250 && code != 257)   //250, 257
+            if (rcode != 250 && rcode != 257)   //250, 257
                 return (false);
            
             return (true);
@@ -908,7 +901,7 @@ namespace SyncMaster
             }
             catch{}
             curftp.logined = false;
-            BestFtp.log.LogDebug((int)SessionId, " command: [" + curftp.SessionId + "] QUIT");
+            BestFtp.log.LogDebug(SessionId, " command: [" + curftp.SessionId + "] QUIT");
         }
 
         public int sendcmd(FtpSession curftp, string command, bool protect)
@@ -940,9 +933,9 @@ namespace SyncMaster
             }
             sentMessage = command;
             if (!protect)
-                BestFtp.log.LogDebug((int)SessionId, " command: [" + curftp.SessionId + "] " + command);
+                BestFtp.log.LogDebug(SessionId, " command: [" + curftp.SessionId + "] " + command);
             else
-                BestFtp.log.LogDebug((int)SessionId, " command: [" + curftp.SessionId + "] " + command.Substring(0, command.IndexOf(' ')) + " ****");
+                BestFtp.log.LogDebug(SessionId, " command: [" + curftp.SessionId + "] " + command.Substring(0, command.IndexOf(' ')) + " ****");
             int rcode = getresponse(curftp.cmdsocket);
             if (rcode == 421)  //421
             {
@@ -1021,9 +1014,9 @@ namespace SyncMaster
             for (int i = 0; i < tcnt; i++)
             {
                 if ((posn = term[i].IndexOf('(')) > 0)
-                    BestFtp.log.LogDebug((int)SessionId, " response: " + term[i].Substring(0, posn));
+                    BestFtp.log.LogDebug(SessionId, " response: " + term[i].Substring(0, posn));
                 else
-                    BestFtp.log.LogDebug((int)SessionId, " response: " + term[i]);
+                    BestFtp.log.LogDebug(SessionId, " response: " + term[i]);
             }
 
             if (tcnt > 0)
@@ -1031,7 +1024,7 @@ namespace SyncMaster
             else
                 ftpmsg = responseStr;
                 
-            BestFtp.log.LogDebug((int)SessionId, " response: " + responseStr);
+            BestFtp.log.LogDebug(SessionId, " response: " + responseStr);
             if (responseStr.Length > 3 && !responseStr.Substring(3, 1).Equals(" "))
                 return (getrmsg(cmdsock));
             return (responseStr);            
@@ -1048,7 +1041,6 @@ namespace SyncMaster
         {
             if (curftp.timeout) return (null);
 
-            Socket tcmdsocket = curftp.cmdsocket;
             serverInfo = curftp.serverInfo;
             curftp.cmdsocket = login(curftp);
 
@@ -1079,7 +1071,7 @@ namespace SyncMaster
             scbuff = scbuff.Replace("\r\n", "\n");
             String[] lines = scbuff.Split(new char[] { '\n' });
 
-            for (int i = 0; i < Enumerable.Count(lines); i += 2)
+            for (int i = 0; i < lines.Length; i += 2)
             {
                 string line = lines[i];
                 if (line == "")
@@ -1092,7 +1084,6 @@ namespace SyncMaster
                     continue;
                 }
                 rcode = Convert.ToInt32(lines[i + 1].Substring(0, 4));
-                int pos = line.IndexOf("Connect");
                 if (line.IndexOf("Connect") == 0)
                 {
                     curftp.serverInfo.ftpaddr = line.Substring(line.IndexOf(" ")+1);
@@ -1126,9 +1117,9 @@ namespace SyncMaster
             int listfield = -1;
             string field;
             string[] directory = new string[6];
-            char sep, line1;
+            char sep, fact;
 
-            string tfield = "", ufield = "";
+            string monthfield = "", datefield = "";
 
             if (!(line.Length > 0))
                 return (null);
@@ -1139,9 +1130,9 @@ namespace SyncMaster
                     case '-':
                     case 'd':
                         if (line[0] == 'd')
-                            directory[0x3] = "<DIR>";
+                            directory[3] = "<DIR>";
                         else
-                            directory[0x3] = "<FILE>";
+                            directory[3] = "<FILE>";
                         for (int pc = 0; pc < line.Length; pc++)
                         {
                             listfield++;
@@ -1166,27 +1157,27 @@ namespace SyncMaster
 
                             switch (listfield)
                             {
-                                case 0: directory[0x4] = field; break;
+                                case 0: directory[4] = field; break;
                                 case 1: break;
                                 case 2: break;
                                 case 3: break;
-                                case 4: directory[0x1] = field; break;
-                                case 5: tfield = field; break;
-                                case 6: ufield = field; break;
+                                case 4: directory[1] = field; break;
+                                case 5: monthfield = field; break;
+                                case 6: datefield = field; break;
                                 case 7: if (field.Contains(':'))
-                                        field = ufield + " " + tfield + " " + DateTime.Now.Year + " " + field + ":00 GMT";
+                                        field = datefield + " " + monthfield + " " + DateTime.Now.Year + " " + field + ":00 GMT";
                                     else
-                                        field = ufield + " " + tfield + " " + field + " 00:00:00 GMT";
+                                        field = datefield + " " + monthfield + " " + field + " 00:00:00 GMT";
                                     DateTime dt = DateTime.Parse(field);
-                                    directory[0x2] = string.Format("{0:yyyy-MM-dd HH:mm}", dt);
+                                    directory[2] = string.Format("{0:yyyy-MM-dd HH:mm}", dt);
                                     break;
-                                case 8: directory[0x0] = field; return (directory);
+                                case 8: directory[0] = field; return (directory);
                             }
                         }
                         break;
                     case '+':
-                        for (int pc = 1; (line1 = line[pc]) != '\r'; pc++)
-                            switch (line1)
+                        for (int pc = 1; (fact = line[pc]) != '\r'; pc++)
+                            switch (fact)
                             {
                                 case '\t':
                                     for (; (sep = line[pc + 1]) != '\r'; pc++)
@@ -1198,21 +1189,21 @@ namespace SyncMaster
                                     while ((sep = line[++pc]) != ',' && sep != '\r')
                                         field += sep;
                                     pc--;
-                                    if (line1 == 'm')
+                                    if (fact == 'm')
                                     {
                                         DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, 0);
                                         dt = dt.AddSeconds(Convert.ToDouble(field));
-                                        directory[0x2] = string.Format("{0:yyyy-MM-dd HH:mm}", dt);
+                                        directory[2] = string.Format("{0:yyyy-MM-dd HH:mm}", dt);
                                     }
-                                    else if (line1 == 'r')
-                                        directory[0x3] = "FILE";
-                                    else if (line1 == '/')
-                                        directory[0x3] = "DIR";
-                                    else if (line1 == 's')
-                                        directory[0x1] = field;
-                                    else if (line1 != 'i' && line1 != 'u')
+                                    else if (fact == 'r')
+                                        directory[3] = "FILE";
+                                    else if (fact == '/')
+                                        directory[3] = "DIR";
+                                    else if (fact == 's')
+                                        directory[1] = field;
+                                    else if (fact != 'i' && fact != 'u')
                                     {
-                                        BestFtp.log.LogError((int)SessionId, "Parsing EPLF failed!\r\n" + line);
+                                        BestFtp.log.LogError(SessionId, "Parsing EPLF failed!\r\n" + line);
                                         return (null);
                                     }
                                     break;
@@ -1244,17 +1235,17 @@ namespace SyncMaster
 
                             switch (listfield)
                             {
-                                case 0: ufield = field; break;
-                                case 1: field = ufield + " " + field;
+                                case 0: datefield = field; break;
+                                case 1: field = datefield + " " + field;
                                     DateTime dt = DateTime.Parse(field);
-                                    directory[0x2] = string.Format("{0:yyyy-MM-dd HH:mm}", dt);
+                                    directory[2] = string.Format("{0:yyyy-MM-dd HH:mm}", dt);
                                     break;
                                 case 2: if (field.Contains("DIR"))
-                                        directory[0x3] = field;
+                                        directory[3] = field;
                                     else
                                     {
-                                        directory[0x3] = "<FILE>";
-                                        directory[0x1] = field;
+                                        directory[3] = "<FILE>";
+                                        directory[1] = field;
                                     }
                                     break;
                                 case 3: directory[0] = field; return (directory);
@@ -1265,7 +1256,7 @@ namespace SyncMaster
             }
             catch
             {
-                directory[0x3] = directory[0x2] = directory[0x1] = directory[0x0] = "";
+                directory[3] = directory[2] = directory[1] = directory[0] = "";
             }
             return (directory);
         }
@@ -1306,7 +1297,6 @@ namespace SyncMaster
 
         private int updateprb(FtpSession curftp, long offset)
         {
-            int fid = curftp.SessionId;
             int prbval = (int)((double)(totalsent + offset) / (double)total * 300);
             return (prbval == 0 ? 2 : prbval);
         }
