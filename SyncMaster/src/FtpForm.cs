@@ -207,14 +207,14 @@ namespace SyncMaster
             this.PerformLayout();
 
         }
-        FtpSession ftpftp = new FtpSession();
+        FtpSession rawftp = new FtpSession();
         StreamWriter scsw = null;
         string script;
         private void btnclose_Click(object sender, EventArgs e)
         {
             // QUIT is sent only when a command socket exists.
-            if (ftpftp.cmdsocket != null)
-                ftpftp.sendcmd(ftpftp, "QUIT");
+            if (rawftp.cmdsocket != null)
+                rawftp.sendcmd(rawftp, "QUIT");
             BestFtp.fform = null;
             this.Close();
         }
@@ -247,7 +247,6 @@ namespace SyncMaster
             // the "Saved" indicator.
             btnsave.Enabled = false;
             ListViewItem li;
-            string rcmd;
             int n = ftpview.SelectedItems.Count;
             for (int i = 0; i < ftpview.Items.Count; i++)
             {
@@ -255,10 +254,9 @@ namespace SyncMaster
                 // With no rows selected, every row is written, including "Connecting" and response
                 // text. Otherwise only selected rows with non-empty text are written. Only column
                 // 1 is saved.
-                if (n == 0 || (li.Selected && (rcmd = li.SubItems[1].Text) != ""))
+                if (n == 0 || (li.Selected && li.SubItems[1].Text != ""))
                 {
-                    string cmd = li.SubItems[1].Text;
-                    scsw.WriteLine(cmd);
+                    scsw.WriteLine(li.SubItems[1].Text);
                 }
             }
             scsw.Close();
@@ -269,7 +267,7 @@ namespace SyncMaster
         private void ftpcommand_KeyPress(object sender, KeyPressEventArgs e)
         {
             if (e.KeyChar != '\r') return;
-            bool flag = false;
+            bool ispass = false;
             ListViewItem li;
             // Only the command word is lowercased below; the arguments keep their case. Runs of
             // spaces collapse to one and leading spaces drop: "  OPEN  Host" becomes "OPEN Host". A
@@ -286,23 +284,23 @@ namespace SyncMaster
                 }
                 else fcmd += line[i];
             }
-            string[] arrayc = fcmd.Split(' ');
-            arrayc[0] = arrayc[0].ToLower();
+            string[] words = fcmd.Split(' ');
+            words[0] = words[0].ToLower();
             bool error = false;
-            switch (arrayc[0])
+            switch (words[0])
             {
                 case "open":
                 case "recv":
-                    if (arrayc[0] == "open")
+                    if (words[0] == "open")
                     {
                         // An existing connection is quit first so the new open does not leave the
                         // old socket talking.
-                        if (ftpftp.cmdsocket != null)
+                        if (rawftp.cmdsocket != null)
                         {
-                            ftpftp.sendcmd(ftpftp, "QUIT");
-                            ftpftp.cmdsocket = null;
+                            rawftp.sendcmd(rawftp, "QUIT");
+                            rawftp.cmdsocket = null;
                         }
-                        if (arrayc.Count() < 2)
+                        if (words.Count() < 2)
                         {
                             error = true;
                             goto default;
@@ -311,14 +309,14 @@ namespace SyncMaster
                         {
                             // The port defaults to 21 only when none is set, so an earlier "port"
                             // command still applies.
-                            if (ftpftp.serverInfo.getport() == null)
-                                ftpftp.serverInfo.setport("21");
-                            ftpftp.serverInfo.ftpaddr = arrayc[1];
+                            if (rawftp.serverInfo.getport() == null)
+                                rawftp.serverInfo.setport("21");
+                            rawftp.serverInfo.ftpaddr = words[1];
                             // This row is added before connecting, so it shows even when the
                             // connection attempt fails.
                             li = ftpview.Items.Add("");
-                            li.SubItems.Add("Connecting " + arrayc[1]);
-                            ftpftp.ftpconnect(ftpftp);
+                            li.SubItems.Add("Connecting " + words[1]);
+                            rawftp.ftpconnect(rawftp);
                         }
                     }
                     else
@@ -329,20 +327,20 @@ namespace SyncMaster
                     li = ftpview.Items.Add("Response:");
                     // For "recv", this reads a pending reply without sending anything; "open"
                     // reads the greeting the same way.
-                    li.SubItems.Add(ftpftp.getrmsg(ftpftp.cmdsocket));
+                    li.SubItems.Add(rawftp.getrmsg(rawftp.cmdsocket));
                     li.BackColor = Color.AliceBlue;
                     if (!ftpcommand.Items.Contains(fcmd))
                         ftpcommand.Items.Add(fcmd);
                     ftpcommand.Text = "";
                     break;
                 case "pass":
-                    // The flag routes the password through the encrypting path in the default
+                    // ispass routes the password through the encrypting path in the default
                     // branch.
-                    flag = true;
-                    if (arrayc.Count() < 2) error = true;
+                    ispass = true;
+                    if (words.Count() < 2) error = true;
                     goto default;
                 case "port":
-                    if (arrayc.Count() < 2) error = true;
+                    if (words.Count() < 2) error = true;
                     else
                     {
                         try
@@ -350,8 +348,8 @@ namespace SyncMaster
                             // The conversion only validates: non-numeric text or values outside
                             // the port range set the error flag, and the port is stored unchanged
                             // as text.
-                            Convert.ToUInt16(arrayc[1]);
-                            ftpftp.serverInfo.setport(arrayc[1]);
+                            Convert.ToUInt16(words[1]);
+                            rawftp.serverInfo.setport(words[1]);
                         }
                         catch
                         {
@@ -372,19 +370,19 @@ namespace SyncMaster
                         return;
                     }
                     li = ftpview.Items.Add("Command:");
-                    if (flag)
+                    if (ispass)
                     {
-                        ftpftp.sendcmd(ftpftp, fcmd, true);
+                        rawftp.sendcmd(rawftp, fcmd, true);
                         // The plain password goes to the server; only the encrypted form is shown,
                         // kept in history and later saved. Substring(5) strips "pass ", so "pass
                         // abc" is shown as "pass " plus encrypt("abc").
                         fcmd = "pass " + BestFtp.bform.encrypt(fcmd.Substring(5));
                     }
                     else
-                        ftpftp.sendcmd(ftpftp, fcmd);
+                        rawftp.sendcmd(rawftp, fcmd);
                     li.SubItems.Add(fcmd);
                     li = ftpview.Items.Add("Response:");
-                    li.SubItems.Add(ftpftp.ftpmsg);
+                    li.SubItems.Add(rawftp.ftpmsg);
                     li.BackColor = Color.AliceBlue;
                     if (!ftpcommand.Items.Contains(fcmd))
                         ftpcommand.Items.Add(fcmd);
@@ -432,7 +430,7 @@ namespace SyncMaster
             }
             // Choosing a script replays it at once. This runs even when no file was found, and the
             // result goes to the status label.
-            if (ftpftp.runscript(ftpftp, scname.Text))
+            if (rawftp.runscript(rawftp, scname.Text))
                 status.Text = "Successful";
             else
                 status.Text = "Failed";
