@@ -107,7 +107,7 @@ namespace SyncMaster {
 					string tmp = lst.SubItems[1].Text;
 		                	while ((pos = tmp.IndexOf(',')) >= 0) tmp = tmp.Remove(pos, 1);
 		                	try {
-		                		curlen = curlen = Convert.ToInt64(tmp);
+		                		curlen = Convert.ToInt64(tmp);
 		                		TransferInfo.tftp.total += curlen;
 		                	}
 		                	catch {}
@@ -166,16 +166,17 @@ namespace SyncMaster {
 	public int curidx;
 	DateTime now;
 	/// <summary>
-	/// Runs on a worker thread, so every UI change goes through tform.Invoke with the ab delegate.
+	/// Runs on a worker thread, so every UI change goes through tform.Invoke with the
+	/// statushandler delegate.
 	/// </summary>
 	private void dofgxfer() {
-		string		sr;
+		string		fname;
 		bool		ret = true;
 
 		StreamWriter	swrt;
 		FileStream	tsfile;
 		string          prevdir = ".";
-		string          nxdr;
+		string          nextdir;
 		char            upsep = '/';
 		if (chkuptime.Checked) {
 			TransferInfo.checklist();
@@ -210,9 +211,9 @@ namespace SyncMaster {
 		}
 
 		while (i < files.Count) {
-			sr = (string) files[i];
+			fname = (string) files[i];
 			// An empty name marks an unselected row.
-			if (sr == "") { // not selected
+			if (fname == "") { // not selected
 				i++;
                                 continue;
 			}
@@ -227,25 +228,25 @@ namespace SyncMaster {
 			if (TransferInfo.compare) { // compare only
 				try {
 					if (TransferInfo.dirtype == 'L')
-						ret = bftpform.comparefile(TransferInfo.tftp.lcname + "\\" + sr, TransferInfo.tftp.rmname + "\\" + sr);
-					else ret = bftpform.comparerlfile(TransferInfo.tftp, sr);
+						ret = bftpform.comparefile(TransferInfo.tftp.lcname + "\\" + fname, TransferInfo.tftp.rmname + "\\" + fname);
+					else ret = bftpform.comparerlfile(TransferInfo.tftp, fname);
 					if (ret == false)
-						tform.Invoke(ab, curidx, "Different");
-					else tform.Invoke(ab, curidx, "Same");
+						tform.Invoke(statushandler, curidx, "Different");
+					else tform.Invoke(statushandler, curidx, "Same");
 				}
-				catch { tform.Invoke(ab, curidx, "Different"); }
+				catch { tform.Invoke(statushandler, curidx, "Different"); }
 			}
 			else {
 				int pos;
 				// The directory is the part before the last separator: "a/b/c.txt" gives "a/b",
 				// and a bare name gives ".". The target directory is prepared only when it differs
 				// from the previous file's, which relies on the list being sorted by name.
-				if (TransferInfo.cmpdir == 'U') pos = sr.LastIndexOf('/');
-				else		      pos = sr.LastIndexOf(upsep);
-				if (pos < 0) nxdr = ".";
-				else	     nxdr = sr.Substring(0, pos);
-				if (nxdr != prevdir) {
-					prevdir = nxdr;
+				if (TransferInfo.cmpdir == 'U') pos = fname.LastIndexOf('/');
+				else		      pos = fname.LastIndexOf(upsep);
+				if (pos < 0) nextdir = ".";
+				else	     nextdir = fname.Substring(0, pos);
+				if (nextdir != prevdir) {
+					prevdir = nextdir;
 					if (TransferInfo.dirtype == 'U') {		// to remote
 						if (TransferInfo.compress == false)	// without compress
 							TransferInfo.preparermdir(prevdir);
@@ -255,30 +256,30 @@ namespace SyncMaster {
 						TransferInfo.preparelcdir(TransferInfo.tftp.lcname, prevdir);
 				}
 				try {
-					tform.Invoke(ab, i, "Starting");
+					tform.Invoke(statushandler, i, "Starting");
 				}
 				catch {}
 				if (TransferInfo.Upload)
-					ret = TransferInfo.tftp.upload(TransferInfo.tftp, sr, (DateTime) dts[i]);
+					ret = TransferInfo.tftp.upload(TransferInfo.tftp, fname, (DateTime) dts[i]);
 				else if (TransferInfo.dirtype == 'L')
-					ret = TransferInfo.putlcfile(sr);
-				else ret = TransferInfo.tftp.download(TransferInfo.tftp, sr, (DateTime) dts[i]);
+					ret = TransferInfo.putlcfile(fname);
+				else ret = TransferInfo.tftp.download(TransferInfo.tftp, fname, (DateTime) dts[i]);
 				if (ret == false) {
 					try {
-						tform.Invoke(ab, i, "Failed");
-						tform.Invoke(ab, -1, "Transfer Stopped with error !");
+						tform.Invoke(statushandler, i, "Failed");
+						tform.Invoke(statushandler, -1, "Transfer Stopped with error !");
 					}
 					catch {}
 					// Failed files are marked with "X " and completed ones with two spaces. The
 					// first failure ends the run.
-					swrt.WriteLine("X " + sr);
+					swrt.WriteLine("X " + fname);
 					break;
 				}
 				try {
-					tform.Invoke(ab, i, "Completed");
-					swrt.WriteLine("  " + sr);
+					tform.Invoke(statushandler, i, "Completed");
+					swrt.WriteLine("  " + fname);
 					TransferInfo.tftp.totalsent += (long) lens[i];
-					tform.Invoke(ab, -5, "");
+					tform.Invoke(statushandler, -5, "");
 				}
 				catch {}
 			}
@@ -288,7 +289,7 @@ namespace SyncMaster {
 		if (!TransferInfo.compare && (ret == false || (TransferInfo.compress && TransferInfo.proccompress()))) {
 			MessageBox.Show(TransferInfo.curpname + " compress and upload failed!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
 			try {
-				tform.Invoke(ab, -5, "");
+				tform.Invoke(statushandler, -5, "");
 			}
 			catch {}
 		}
@@ -305,7 +306,7 @@ namespace SyncMaster {
 			if (chkuptime.Checked) BestFtp.fgti.storets(ppath, TransferInfo.curpname);
 			BestFtp.log.LogInfo(2, "Fg transfer completed !");
 		}
-		try { tform.Invoke(ab, -6, ""); }
+		try { tform.Invoke(statushandler, -6, ""); }
 		catch {}
 
 		if (TransferInfo.afprog != "") {
@@ -320,13 +321,13 @@ namespace SyncMaster {
 	}
 	public delegate void udstatustype(object idx, string val);
 	/// <summary>
-	/// Subscribers are stored in ab, which the worker thread invokes directly.
+	/// Subscribers are stored in statushandler, which the worker thread invokes directly.
 	/// </summary>
 	public event udstatustype statusevent {
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		add { ab += value; }
+		add { statushandler += value; }
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		remove { ab -= value; }
+		remove { statushandler -= value; }
 	}
 	ArrayList files = new ArrayList();
 	private void btnclose_Click(object sender, EventArgs e) {
@@ -344,7 +345,7 @@ namespace SyncMaster {
 	private void transferform_Load(object sender, EventArgs e) {}
 	private void btnstop_Click(object sender, EventArgs e) {
 		TransferInfo.pause = true;
-		try { tform.Invoke(ab, curidx, "Pause"); }
+		try { tform.Invoke(statushandler, curidx, "Pause"); }
 		catch {}
 		btnstop.Enabled = false;
 		btnabort.Enabled = btnclose.Enabled = true;
@@ -430,7 +431,7 @@ namespace SyncMaster {
 	private transferform tform;
 	public traninfo TransferInfo;
 	private Label lblcompress;
-	private transferform.udstatustype ab;	// event status notification
+	private transferform.udstatustype statushandler;	// event status notification
 	private Thread fgtransfer;
 
 	private void InitializeComponent() {
@@ -636,7 +637,7 @@ namespace SyncMaster {
                 this.PerformLayout();
 	}
 	private void btnabort_Click(object sender, EventArgs e) {
-		try { tform.Invoke(ab, curidx, "Aborted"); }
+		try { tform.Invoke(statushandler, curidx, "Aborted"); }
 		catch {}
 		// With no run started, there is nothing to abort and the buttons stay as they are.
 		if (fgtransfer == null) return;
