@@ -215,7 +215,7 @@ namespace SyncMaster
 			string line;
 			string[] fields;
 			int pos;
-			string pmonth, pday;
+			string phour, pminute;
 
 			// The first line is a header. The columns are: profile, start date/time, frequency,
 			// and a disabled flag where "Yes" skips the entry.
@@ -269,10 +269,10 @@ namespace SyncMaster
 						if (freq.Contains(":"))
 						{	// every hh:mm
 							pos = freq.IndexOf(':');
-							pmonth = freq.Substring(0, pos);
-							pday = freq.Substring(pos + 1);
-							dt = dt.AddHours(Convert.ToDouble(pmonth));
-							dt = dt.AddMinutes(Convert.ToDouble(pday));
+							phour = freq.Substring(0, pos);
+							pminute = freq.Substring(pos + 1);
+							dt = dt.AddHours(Convert.ToDouble(phour));
+							dt = dt.AddMinutes(Convert.ToDouble(pminute));
 						} else {
 							freq = freq.Substring(0, freq.LastIndexOf(" "));
 							// The date is rebuilt from the base date with the configured time of
@@ -1007,11 +1007,11 @@ namespace SyncMaster
 					lastupdate += tftp.ServerTimeOffset;
 			}
 
-			string ts = arrs[14];
-			if (ts == null || ts == "")
-				ts = "R";
+			string ptype = arrs[14];
+			if (ptype == null || ptype == "")
+				ptype = "R";
 
-			switch (ts[0])
+			switch (ptype[0])
 			{
 				case 'R':
 					backup = filesync = false;
@@ -1171,8 +1171,8 @@ namespace SyncMaster
 					{
 						string str;
 
-						string pflse = tftp.getrls(tftp, "LIST -aL " + pfname);
-						string[] sl = pflse.Split(sep);
+						string listing = tftp.getrls(tftp, "LIST -aL " + pfname);
+						string[] sl = listing.Split(sep);
 						str = sl[0];
 
 						if (str.Length > 4)
@@ -1228,8 +1228,8 @@ namespace SyncMaster
 					{
 						string str;
 
-						string pflse = tftp.getrls(tftp, "LIST -aL " + pfname);
-						string[] sl = pflse.Split(sep);
+						string listing = tftp.getrls(tftp, "LIST -aL " + pfname);
+						string[] sl = listing.Split(sep);
 						str = sl[0];
 
 						if (str.Length > 4)
@@ -1323,8 +1323,8 @@ namespace SyncMaster
 					{
 						string str;
 
-						string pflse = tftp.getrls(tftp, "LIST -aL " + pfname);
-						string[] sl = pflse.Split(sep);
+						string listing = tftp.getrls(tftp, "LIST -aL " + pfname);
+						string[] sl = listing.Split(sep);
 						str = sl[0];
 
 						if (str.Length > 4)
@@ -1487,8 +1487,8 @@ namespace SyncMaster
 		{
 			char[] ch = { '\n' };
 
-			string rlse = BestFtp.bftp.getrls(tftp, "LIST -aL " + bdir);
-			string[] rls = rlse.Split(ch);
+			string listing = BestFtp.bftp.getrls(tftp, "LIST -aL " + bdir);
+			string[] rls = listing.Split(ch);
 
 			string ldir = tftp.lcname;
 			if (bdir != ".")
@@ -1506,7 +1506,7 @@ namespace SyncMaster
 			for (int i = 0; i < rls.Length; i++)
 			{ // get each directory and file
 
-				string str = rls[i]; // don't change the old string, will screw rlse spliting
+				string str = rls[i]; // don't change the old string, will screw listing spliting
 				string dname;
 
 				// Skips blank and short listing lines such as totals; real entries are longer.
@@ -1684,12 +1684,12 @@ namespace SyncMaster
 
 			ListViewItem lvi;
 
-			long ismgl = ParseSize(size);
+			long flen = ParseSize(size);
 			if (tftp.SessionId == 5)
 			{ // no ui needed in bg, but we need to verify size	
-				tftp.total = ismgl;
+				tftp.total = flen;
 				tftp.totalsent = 0;
-				bgtotal += ismgl;
+				bgtotal += flen;
 
 				// In the background each file is transferred as soon as it is listed. In the
 				// foreground it is only added to the view.
@@ -1701,12 +1701,12 @@ namespace SyncMaster
 				
 				fdate = string.Format("{0:yyyy-MM-dd HH:mm}", dt);
 
-				tftp.total += ismgl;
+				tftp.total += flen;
 
-				if (ismgl == 0)
+				if (flen == 0)
 					fsize = "0";
 				else
-					fsize = string.Format("{0:###,###,###}", ismgl);
+					fsize = string.Format("{0:###,###,###}", flen);
 
 				if (xform.InvokeRequired)
 					xform.Invoke(udupviewevent, name, fsize, fdate);
@@ -2242,14 +2242,11 @@ namespace SyncMaster
 		public void bgstoreone(Socket cmdsock, ArrayList al, string fname)
 		{
 			string cm;
-			int nargs;
 			
 			if (BestFtp.bform.InvokeRequired)
 			{
 				BestFtp.bform.Invoke(bgupstatevent, 'b', null, "Transferring " + fname + " ...", null, null);
 			}
-
-			nargs = al.Count;
 
 			if (Upload)
 			{
@@ -2294,7 +2291,6 @@ namespace SyncMaster
 		// compress the collected files into a zip file
 		public bool docompress()
 		{
-			string zipfilet = curpname + "_tmp.zip"; //seems no use now..
 			bool ret;
 
 			// The zip is named after the temporary folder and written to the original destination,
