@@ -503,7 +503,6 @@ namespace SyncMaster
         if (BestFtp.reqlptr) BestFtp.reqlptr = false;
         string s;
         int i;
-        string fn;
 
         // Setting curpage.Text reloads the view through curpage_TextChanged. If the text already
         // matches, as with "1" for page index 0, no event fires, so the log is loaded directly.
@@ -526,10 +525,9 @@ namespace SyncMaster
         else {
             string[] lists = System.IO.Directory.GetFiles (configs.logpath);
             for (i = 0; i < lists.Length; i++) {
-              fn = lists[i];
               // Only file names are listed; the full path is rebuilt from configs.logpath when
               // used.
-              logsrc.Items.Add (System.IO.Path.GetFileName (fn));
+              logsrc.Items.Add (System.IO.Path.GetFileName (lists[i]));
             }
             // Setting the text can raise logsrc_SelectedIndexChanged; disable_ptr is raised just
             // for this assignment.
@@ -740,7 +738,6 @@ namespace SyncMaster
           cnum = log.loglpp * (log.curpage + 1);
         }
         if (cnum < 0  || cnum != snum) {
-          i = -1;
           i = log.searchlog (pat, cnum);
           if (cnum < 0) snum = i;
           cnum = i;
@@ -766,18 +763,17 @@ namespace SyncMaster
       /// </summary>
       public int ScanForMatches (string pat) {
         ListViewItem subline;
-        int cnum = logview.Columns.Count;
-        int num = 0;       
+        int ncols = logview.Columns.Count;
+        int level = 0;       
         int i;
         int j;
-        int k;
         founds.Clear ();
-        if (pat.Length == 1) num = pat [0] - '0';
+        if (pat.Length == 1) level = pat [0] - '0';
         prefound.lidx = prefound.sidx = -1;
         for (i = 0; i < logview.Items.Count; i++) {
           subline = logview.Items [i];
           if (pat.Length == 1) {
-            if (subline.ImageIndex == num) {
+            if (subline.ImageIndex == level) {
               found idx;
               idx.lidx = i;
               idx.sidx = 0;
@@ -790,8 +786,8 @@ namespace SyncMaster
           else {
             // Marks of an earlier search on the same page are cleared as the page is scanned.
             subline.BackColor = Color.White;
-            for (j = 1; j < cnum; j++) {
-              if ((k = subline.SubItems [j].Text.ToUpper ().IndexOf (pat)) >= 0) {
+            for (j = 1; j < ncols; j++) {
+              if (subline.SubItems [j].Text.ToUpper ().IndexOf (pat) >= 0) {
                 found idx;
                 idx.lidx = i;
                 idx.sidx = j;
