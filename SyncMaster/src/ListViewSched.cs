@@ -254,7 +254,6 @@ public class ListViewSched : ListView
     {
         // Column hit test: left and right start on the edges of column 1, since column 0 holds the
         // delete check box.
-        int xt = X;
         int left = Columns[0].Width;
         int right = Columns[1].Width + left;
 
@@ -268,7 +267,7 @@ public class ListViewSched : ListView
         selectedSubItem = 0;
         for (int i=1 ; i < Columns.Count ; ++i)
         {
-            if (xt > left && xt < right)
+            if (X > left && X < right)
             {
                 selectedSubItem = i;
                 break;
@@ -293,7 +292,6 @@ public class ListViewSched : ListView
         subItemText = item.SubItems[selectedSubItem].Text;
 
         string name = Columns[selectedSubItem].Text;
-        Rectangle rect = new System.Drawing.Rectangle(left, item.Bounds.Top, right, item.Bounds.Bottom);
         if (name.Contains("Prof"))
         {
             pname.Size = new System.Drawing.Size(right-left, item.Bounds.Bottom-item.Bounds.Top);
