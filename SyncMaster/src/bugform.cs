@@ -47,14 +47,13 @@ namespace SyncMaster
 
 			profile.Items.Add("");
 
-			string f, fn;
+			string fn;
 			string[] files = Directory.GetFiles(configs.profpath);
 			foreach (string s in files) 
 			{
-				f = s;
 				// Only the file name is listed. Sending rebuilds the full path from the matching
 				// folder.
-				fn = Path.GetFileName(f);
+				fn = Path.GetFileName(s);
 				// The "current" profile file is never offered.
 				if (fn != "current") profile.Items.Add(fn);
 			}
@@ -64,8 +63,7 @@ namespace SyncMaster
 			files = Directory.GetFiles(configs.configpath);
 			foreach (string s in files) 
 			{
-				f = s;
-				config.Items.Add(Path.GetFileName(f));
+				config.Items.Add(Path.GetFileName(s));
 			}
 
 			script.Items.Add("");
@@ -73,8 +71,7 @@ namespace SyncMaster
 			files = Directory.GetFiles(configs.scpath);
 			foreach (string s in files) 
 			{
-				f = s;
-				script.Items.Add(Path.GetFileName(f));
+				script.Items.Add(Path.GetFileName(s));
 			}
 
 
@@ -365,18 +362,18 @@ namespace SyncMaster
 			// is stored. The next report then uses bug2 and stores 3.
 			if (File.Exists(f))
 			{
-				StreamReader fi1 = new StreamReader(f);
-				nums = fi1.ReadLine().Trim();
+				StreamReader sr = new StreamReader(f);
+				nums = sr.ReadLine().Trim();
 
 				f = BestFtp.tempdir+"\\bug" + nums;
-				fi1.Dispose();
+				sr.Dispose();
 			}
 			else
 				f = BestFtp.tempdir+"\\bug0";
 
-			StreamWriter fi2 = new StreamWriter(fname);
-			fi2.WriteLine(nums == "" ? "2" : (Convert.ToInt16(nums) + 1).ToString());
-			fi2.Dispose();
+			StreamWriter sw = new StreamWriter(fname);
+			sw.WriteLine(nums == "" ? "2" : (Convert.ToInt16(nums) + 1).ToString());
+			sw.Dispose();
 
 			SmtpClient client = null;
 			MailMessage msg = null;
