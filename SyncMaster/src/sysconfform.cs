@@ -66,14 +66,12 @@ public class sysconfform : System.Windows.Forms.Form
         editor.Text = BestFtp.editor;
         selhidden.Checked = BestFtp.hidden;
         allowext.Checked = BestFtp.allowext;
-        string d;
         int l;
         // Each subfolder of the program folder is offered as a runnable version, named by its
         // folder name. For example, "...\2.0.0" becomes "2.0.0".
         foreach (string p in Directory.GetDirectories(BestFtp.exepath))
         {
-          d = p; 
-          runversion.Items.Add(Path.GetFileName(d));
+          runversion.Items.Add(Path.GetFileName(p));
         }
         udday.Text = BestFtp.uddays.ToString();
         runversion.Text = BestFtp.version;
