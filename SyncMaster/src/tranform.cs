@@ -197,12 +197,12 @@ namespace SyncMaster
 			StreamReader reader = new StreamReader(rfs);
 			tranview.Items.Clear();
 			// The first line gets the file's last-write time appended.
-			string dt = reader.ReadLine() + " at " + File.GetLastWriteTime(tfn).ToString();
-			tranview.Items.Add(dt);
+			string line = reader.ReadLine() + " at " + File.GetLastWriteTime(tfn).ToString();
+			tranview.Items.Add(line);
 			while (!reader.EndOfStream)
 			{
-				dt = reader.ReadLine();
-				tranview.Items.Add(dt);
+				line = reader.ReadLine();
+				tranview.Items.Add(line);
 			}
 			reader.Close();
 			bftpform.addcolors(tranview);
