@@ -307,7 +307,7 @@ public class ActivityLog
             DateTime entryday;
             try 
             {
-                entryday = (DateTime)DateTime.Parse(lnpt[1]);
+                entryday = DateTime.Parse(lnpt[1]);
             } catch { continue; }
 
             if (entryday >= lgday)
@@ -394,7 +394,7 @@ public class ActivityLog
         }
         else
         {
-            int jj;
+            int lastrow;
             // A page past the known pointers means the file grew: index the new part, then jump to
             // the line found or to the end.
             if (curpage >= logptrs.Count)
@@ -414,9 +414,9 @@ public class ActivityLog
                 else 
                 { 
                     curpage = logptrs.Count-1;
-                    jj = BestFtp.lform.logview.Items.Count;
-                    if (jj > 0) jj--;
-                    LineNumber = curpage * loglpp + jj; 
+                    lastrow = BestFtp.lform.logview.Items.Count;
+                    if (lastrow > 0) lastrow--;
+                    LineNumber = curpage * loglpp + lastrow; 
                 }
             }
             if (LineNumber >= 0) 
@@ -541,7 +541,7 @@ public class ActivityLog
             }
             if(cnt >= loglpp)
             {
-                logptrs.Add((long)lptr );
+                logptrs.Add(lptr );
                 i++;
                 cnt=0;
             }
@@ -549,7 +549,7 @@ public class ActivityLog
         }
         if (LineNumber >= 0)
         {
-            int jj = loglpp * i + cnt; if (LineNumber > jj) LineNumber = jj ;
+            int lastline = loglpp * i + cnt; if (LineNumber > lastline) LineNumber = lastline ;
             curpage = LineNumber/loglpp;
             if (LineNumber > 0) LinePosInPage = cnt; else LinePosInPage = 0;
         }
@@ -568,7 +568,7 @@ public class ActivityLog
         DateTime entryday;
         try 
         {
-            entryday = (DateTime)DateTime.Parse(lnpt[1]);
+            entryday = DateTime.Parse(lnpt[1]);
         } catch { return false; }
 
         // Strictly newer than dt; lines that don't parse count as no match.
