@@ -68,14 +68,14 @@ namespace SyncMaster
         {
 
             btnsave.Enabled = false;
-            string progpath = configs.progpath + @"\sched";
+            string cpath = configs.progpath + @"\sched";
             // FileMode.Create empties the file before any row is checked, so rows that fail a
             // check are reported but not written back.
-            FileStream fs= File.Open(progpath,FileMode.Create,FileAccess.Write, FileShare.ReadWrite);
-            StreamWriter sr = new StreamWriter(fs);
+            FileStream fs= File.Open(cpath,FileMode.Create,FileAccess.Write, FileShare.ReadWrite);
+            StreamWriter sw = new StreamWriter(fs);
             // If no schedule file has been read yet, the version comes from BestFtp.
             if (version == "" || version == null) version = BestFtp.version;
-            sr.WriteLine(version);
+            sw.WriteLine(version);
             for(int i=0;i<schedview.Items.Count;i++){
                 int j = i + 1;
                 ListViewItem lvi = schedview.Items[i];
@@ -101,11 +101,10 @@ namespace SyncMaster
                 }
                 string time = lvi.SubItems[2].Text;
                 bool err;
-                DateTime dtime;
                 try
                 {
                     err = false;
-                    dtime = DateTime.Parse(time);
+                    DateTime.Parse(time);
                 }
                 catch { err = true; }
                 if (err)
@@ -142,10 +141,10 @@ namespace SyncMaster
                         }
                  }
                 string pause = lvi.SubItems[4].Text;
-                sr.WriteLine(pname+ "\t" +time+"\t"+freq+"\t"+pause);
+                sw.WriteLine(pname+ "\t" +time+"\t"+freq+"\t"+pause);
 
             }
-            sr.Close();
+            sw.Close();
             // The scheduler reloads only after the writer is closed, so it reads the finished
             // file.
             BestFtp.bgti.schedinit();
