@@ -565,9 +565,9 @@ namespace SyncMaster
 			// Compare
 			else
 			{
-				// Compare temporarily switches action to 'c' and saves the real action in savedaction. It
-				// is restored after the loop only if not paused, so a paused compare resumes still
-				// as 'c' and is restored when the resumed run ends.
+				// Compare temporarily switches action to 'c' and saves the real action in
+				// savedaction. It is restored after the loop only if not paused, so a paused
+				// compare resumes still as 'c' and is restored when the resumed run ends.
 				savedaction=' ';
 				totalsent=0;
 				if (compare && (action == 'u' || action == 'd'))
