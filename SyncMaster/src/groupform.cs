@@ -795,7 +795,6 @@ namespace SyncMaster
 
 		private void doact(string fname,DateTime dt)
 		{
-			char sep;
 			string tmpn;
 
 			switch (action)
@@ -803,11 +802,9 @@ namespace SyncMaster
 				// Compare
 				case 'c':
 				case 'C':
-					sep='\\';
-					if (action == 'C') sep='/';
-					// The temporary copy is named after the last path segment. Remote compare
-					// paths use '/', local ones use '\'.
-					tmpn=BestFtp.tempdir+ "\\" + fname.Substring(fname.LastIndexOf(sep) + 1);
+					// The temporary copy is named after the last path segment. Server names are
+					// joined with '/', local ones with '\'.
+					tmpn=BestFtp.tempdir+ "\\" + fname.Substring(fname.LastIndexOfAny(new char[] {'/','\\'}) + 1);
 					try
 					{
 						if (!BestFtp.bftp.download(BestFtp.bftp,fname.Replace('\\','/'),tmpn,dt))

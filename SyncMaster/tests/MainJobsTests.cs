@@ -166,6 +166,20 @@ namespace SyncMaster.Tests
 				Assert.Equal("x", File.ReadAllText(other + "/sub/x.txt"));
 				Assert.Contains("sub", Names(w.lcview));
 
+				// the Download dialog's Compare fetches a sub-folder's file under its own name
+				w.rmview.SelectedItems.Clear();
+				w.rmview.Items.Cast<ListViewItem>().First(i => i.Text == "sub").Selected = true;
+				TestHelper.Click(w, "btndown_Click");
+				groupform g = BestFtp.gform;
+				TestHelper.WaitFor(() => TestHelper.Get<Label>(g, "btnok").Enabled, 30);
+				using (new TestHelper.BoxCloser())
+				{
+					TestHelper.Click(g, "btncompare_Click");
+					TestHelper.WaitFor(() => TestHelper.Get<Label>(g, "btnclose").Enabled, 30);
+				}
+				Assert.Equal("sub/x.txt:Same", g.groupview.Items[0].Text + ":" + g.groupview.Items[0].SubItems[3].Text);
+				TestHelper.Click(g, "btnclose_Click");
+
 				Group(w, w.rmview, "btndelrm_Click", "up");
 				Assert.False(Directory.Exists(root + "/pub/up"));
 				Assert.DoesNotContain("up", Names(w.rmview));
